@@ -1,6 +1,4 @@
-using UnityEngine.UI;
 using UnityEngine;
-using XInputDotNetPure;
 using RewiredConsts;
 
 namespace Assets.Scripts

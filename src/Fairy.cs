@@ -1,5 +1,4 @@
 using UnityEngine;
-using tk2dRuntime.TileMap;
 using Assets.Scripts.SoundAssets;
 using Assets.Scripts;
 using Assets.Scripts.Bosses;
@@ -126,6 +125,7 @@ namespace Assets.Scripts
 
             _pixelEffect = new PixelsEffect("WhitePixel", Animator, 5, 40, 0.97f, 2, 0, 0.98f, 2f, 2.2f, true, true, false);
             _pixelEffect.PixelColor = NESColors.White;
+            _shadowEffect = new ShadowEffect(Animator, 0.01f, 6, 0.05f, true);
         }
 
         private float _xModificatorForFirstStage = 100f;
@@ -249,6 +249,7 @@ namespace Assets.Scripts
         {
             if (Dashing)
             {
+                _shadowEffect.Update(deltaTime, Animator);
                 // A new Shot is created every frame while dashing and replaces the previous one in
                 // FairyShot; nothing here keeps older instances.
                 Shot shot = new Shot(Animator, FacesRight, NormalGravity, PositionX, PositionY);
@@ -682,7 +683,7 @@ namespace Assets.Scripts
             // The saving effect clip is chosen from the player's current attack type, in this
             // order: Normal 0, Lightning 1, IceFire 2, Dash 3; any other type keeps the previous
             // value.
-            if (player.AttackState == Player.AttackStates.Normal) {
+            if (player.AttackState == Player.AttackStates.NormalPotion) {
                 _savingPlayerState = 0;
             } else if (player.AttackState == Player.AttackStates.Lightning) {
                 _savingPlayerState = 1;

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
-using Types;
 using Assets.Scripts.SoundAssets;
-using Effects;
+using Assets.Scripts.Effects;
 
 namespace Assets.Scripts.Bosses
 {
@@ -1718,7 +1717,7 @@ namespace Assets.Scripts.Bosses
                     // The grab clip is chosen by the player's AttackState. An unlisted state
                     // leaves the previous clip running.
                     Animator.transform.position = new Vector3(Animator.transform.position.x, Animator.transform.position.y, _frontZ);
-                    if(player.AttackState == Player.AttackStates.Normal)
+                    if(player.AttackState == Player.AttackStates.NormalPotion)
                     {
                         Animator.Play("AttackDiveSuccessFullA");
                     }
@@ -1738,7 +1737,7 @@ namespace Assets.Scripts.Bosses
                     break;
                 case States.AttackDiveSuccessLoop:
                     Animator.transform.position = new Vector3(Animator.transform.position.x, Animator.transform.position.y, _frontZ);
-                    if (player.AttackState == Player.AttackStates.Normal)
+                    if (player.AttackState == Player.AttackStates.NormalPotion)
                     {
                         Animator.Play("AttackDiveSuccessLoopFullA");
                     }

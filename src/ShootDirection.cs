@@ -1,0 +1,14 @@
+namespace Assets.Scripts
+{
+  public enum ShootDirection
+  {
+    Normal,
+    Crouched,
+    Up,
+    Down,
+    UpLeft,
+    UpRight,
+    DownLeft,
+    DownRight
+  }
+}
