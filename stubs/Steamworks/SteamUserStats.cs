@@ -21,6 +21,13 @@ namespace Steamworks
       return true;
     }
 
+    public static bool ClearAchievement(string name)
+    {
+      _set.Remove(name);
+      _stored.Remove(name);
+      return true;
+    }
+
     public static bool GetAchievement(string name, out bool achieved)
     {
       achieved = _stored.Contains(name);

@@ -35,13 +35,15 @@ namespace Game.Tests
 
     private readonly StringWriter _output = new StringWriter();
 
-    public GameFixture(string scene)
+    /// <param name="saved">Written as the settings file before the start, which loads it.</param>
+    public GameFixture(string scene, Settings saved = null)
     {
       Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid());
       MainGameScript2._score = 0;
       MainGameScript2._lastScore = 0;
       MainGameScript2.NPCObtained = new bool[13];
       MainGameScript2.item1 = MainGameScript2.item2 = MainGameScript2.item3 = MainGameScript2.item4 = false;
+      if (saved != null) SaveLoad.SaveSettings(saved);
       SaveLoad.savedSettings = new Settings();
       Rewired.Keyboard.Hold();
       Game = Capture(() => Host.Program.Load(scene.Split('\n')));
