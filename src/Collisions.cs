@@ -66,15 +66,31 @@ namespace Assets.Scripts
 
       var player = character as Player;
       if (player != null && floorRow != int.MinValue)
-      {
-        int surface = TileAt(map, ColumnOf(map, character.PositionX), floorRow);
-        player.IsInSnow = surface == SNOW;
-        player.IsInBlood = surface == BLOOD;
-        player.IsInIce = surface == ICE;
-        player.IsInSlipping = surface == SLIPPERY;
-      }
+        SetSurface(player, TileAt(map, ColumnOf(map, character.PositionX), floorRow));
 
       return contacts;
+    }
+
+    /// <summary>
+    /// Sets the surface flags from the tile under a grounded player's feet. The start calls it
+    /// before each update: Player reads the flags while it moves and jumps, before its own
+    /// collision check, and clears them at the end of the update.
+    /// </summary>
+    public static void CheckSurface(Player player)
+    {
+      var map = MainGameScript2.tileMap;
+      if (map == null || !player.Grounded) return;
+
+      float feet = player.NormalGravity ? player.PositionY - player.Height / 2 - SKIN : player.PositionY + player.Height / 2 + SKIN;
+      SetSurface(player, TileAt(map, ColumnOf(map, player.PositionX), RowOf(map, feet)));
+    }
+
+    private static void SetSurface(Player player, int surface)
+    {
+      player.IsInSnow = surface == SNOW;
+      player.IsInBlood = surface == BLOOD;
+      player.IsInIce = surface == ICE;
+      player.IsInSlipping = surface == SLIPPERY;
     }
 
     public static bool CompareRelativePosition(float x1, float y1, float x2, float y2, float dx, float dy, bool inside)

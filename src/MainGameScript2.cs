@@ -216,7 +216,10 @@ namespace Assets.Scripts
       UpdateCamera(deltaTime);
 
       if (!_gameOver)
+      {
+        Collisions.CheckSurface(_player);
         _player.UpdatePlayer(deltaTime, _shots, _fairy);
+      }
 
       if (_fairy != null)
         _fairy.UpdateFairy(deltaTime, _player, _bosses.FirstOrDefault());
