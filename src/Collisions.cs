@@ -63,11 +63,6 @@ namespace Assets.Scripts
       }
 
       character.Grounded = floorRow != int.MinValue;
-
-      var player = character as Player;
-      if (player != null && floorRow != int.MinValue)
-        SetSurface(player, TileAt(map, ColumnOf(map, character.PositionX), floorRow));
-
       return contacts;
     }
 
@@ -82,11 +77,7 @@ namespace Assets.Scripts
       if (map == null || !player.Grounded) return;
 
       float feet = player.NormalGravity ? player.PositionY - player.Height / 2 - SKIN : player.PositionY + player.Height / 2 + SKIN;
-      SetSurface(player, TileAt(map, ColumnOf(map, player.PositionX), RowOf(map, feet)));
-    }
-
-    private static void SetSurface(Player player, int surface)
-    {
+      int surface = TileAt(map, ColumnOf(map, player.PositionX), RowOf(map, feet));
       player.IsInSnow = surface == SNOW;
       player.IsInBlood = surface == BLOOD;
       player.IsInIce = surface == ICE;
