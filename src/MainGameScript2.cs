@@ -357,6 +357,10 @@ namespace Assets.Scripts
     {
       if (_gameOver || !_player.ToBeDeleted) return;
 
+      // The revive waits for the fairy's dash to end: a fairy that turns to the revive mid-dash
+      // never leaves its dash, and its shot goes on hitting bosses.
+      if (_fairy != null && _fairy.Dashing) return;
+
       if (_player.SuperLifeCounter.LostLife() <= 0)
       {
         _gameOver = true;
