@@ -224,8 +224,12 @@ namespace Assets.Scripts
       foreach (var shot in _shots)
         shot.Move(deltaTime);
 
+      // NPC.Update does not advance StateTime, which most NPCs wait on; BeginUpdate does.
       foreach (var npc in _npcs)
+      {
+        npc.BeginUpdate(deltaTime);
         LogCode(npc, npc.Update(deltaTime, _player, _shots));
+      }
 
       UpdateBosses(deltaTime);
       CheckHits();

@@ -94,6 +94,13 @@ namespace Host
             game.xRightBossWall = numbers[1];
             game.yMidBoss = numbers[2];
             break;
+          case "items":
+            // The numbers (1 to 4) of the items the player holds; nothing in the level gives them.
+            MainGameScript2.item1 = numbers.Contains(1);
+            MainGameScript2.item2 = numbers.Contains(2);
+            MainGameScript2.item3 = numbers.Contains(3);
+            MainGameScript2.item4 = numbers.Contains(4);
+            break;
           case "clip":
             tk2dSpriteAnimator.SetClipLength(words[1], (int)numbers[1], numbers[2]);
             break;
@@ -152,6 +159,7 @@ namespace Host
         lines.Add(string.Format("boss {0} ({1:0.#}, {2:0.#}) {3} lives {4}", boss.BossType, boss.PositionX, boss.PositionY, boss.State, boss.LifeCounter.CurrentLifes));
       foreach (var npc in game.NPCs)
         lines.Add(string.Format("npc {0} ({1:0.#}, {2:0.#}) {3}", npc.GetType().Name, npc.PositionX, npc.PositionY, npc.NPCState));
+      lines.Add("NPCs met (NPCObtained) " + string.Join(" ", Enumerable.Range(0, MainGameScript2.NPCObtained.Length).Where(i => MainGameScript2.NPCObtained[i])));
       lines.Add("enemies " + game.Enemies.Count + ", shots " + string.Join(" ", game.Shots.GroupBy(s => s.ShotType).Select(g => g.Key + " x" + g.Count())));
       return string.Join(Environment.NewLine, lines.Select(l => "| " + l));
     }
