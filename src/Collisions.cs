@@ -77,6 +77,21 @@ namespace Assets.Scripts
       return contacts;
     }
 
+    /// <summary>
+    /// True when this frame's move toward the character's floor (down, or up under inverted
+    /// gravity) takes the middle of its feet into a solid tile. Nothing is moved or stopped, and a
+    /// wall beside it does not count: for a flier that only needs to know when it lands.
+    /// </summary>
+    public static bool MeetsFloor(float deltaTime, Character character)
+    {
+      var map = MainGameScript2.tileMap;
+      float moveY = character.VelocityY * deltaTime;
+      if (map == null || moveY == 0 || moveY < 0 != character.NormalGravity) return false;
+
+      float feet = character.PositionY + (moveY > 0 ? character.Height / 2 : -character.Height / 2) + moveY;
+      return TileAt(map, ColumnOf(map, character.PositionX), RowOf(map, feet)) >= 0;
+    }
+
     public static bool CompareRelativePosition(float x1, float y1, float x2, float y2, float dx, float dy, bool inside)
     {
       bool close = Math.Abs(x1 - x2) < dx && Math.Abs(y1 - y2) < dy;

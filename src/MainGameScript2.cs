@@ -201,6 +201,8 @@ namespace Assets.Scripts
         for (int head = 1; head <= 4; head++)
         {
           var dragonHead = new DragonHead(dragon.transform.position.x, dragon.transform.position.y, DRAGON_HEAD_LIFES, head, DRAGON_TEMPLATE);
+          // The boss's own heads, unlike a lone enemy head, attack from afar and roll the super power.
+          dragonHead.ImAnEnemy = false;
           dragonHead.SetOrigX(dragonHead.PositionX, head);
           dragonHead.SetOrigY(dragonHead.PositionY, head);
           _bosses.Add(dragonHead);
@@ -249,16 +251,19 @@ namespace Assets.Scripts
     {
       foreach (var boss in _bosses)
       {
+        // A boss whose death has ended waits for RemoveWhatIsDone; its flow would start the
+        // last dying clip again.
+        if (boss.State == Boss.States.Nothing) continue;
+
         boss.BeginUpdate(deltaTime);
         boss.UpdateInvincibility();
         LogCode(boss, boss.FlowBoss(deltaTime, _player, xLeftBossWall, xRightBossWall, yMidBoss));
 
+        // The demon flies through walls (its dash crosses the arena's sides); only its landing
+        // on the floor is reported.
         var bloodDemon = boss as BloodDemon;
-        if (bloodDemon != null)
-        {
-          bool[] contacts = Collisions.CheckCollisionWallsGeneral(deltaTime, boss);
-          if (contacts[boss.NormalGravity ? 3 : 2]) bloodDemon.CollidedWithFloor = true;
-        }
+        if (bloodDemon != null && Collisions.MeetsFloor(deltaTime, boss))
+          bloodDemon.CollidedWithFloor = true;
 
         boss.PositionX += boss.VelocityX * deltaTime;
         boss.PositionY += boss.VelocityY * deltaTime;
@@ -266,12 +271,19 @@ namespace Assets.Scripts
         boss.RenderBoss(deltaTime, _player);
       }
 
-      // The heads wait in place until every living head is ready for the super power.
+      // The heads wait in place until every living head is ready for the super power. A head
+      // that is ready calls the others to it at their next choice; else they come only when each
+      // rolls the super power itself.
       var heads = _bosses.OfType<DragonHead>().Where(h => !h.Dying).ToList();
       if (heads.Count > 0 && heads.All(h => h.ReadyForSuperPower))
       {
         foreach (var head in heads)
           head.AllReady = true;
+      }
+      else if (heads.Any(h => h.ReadyForSuperPower))
+      {
+        foreach (var head in heads.Where(h => !h.ReadyForSuperPower))
+          head.NextSuperPower = true;
       }
     }
 

@@ -238,8 +238,11 @@ namespace Assets.Scripts.Bosses
                                 this.BeingHit(shot);
                                 // AngryGetHit plays the shield-breaking clip. FlowBoss then drops
                                 // the shield when that clip ends.
-                                State = States.AngryGetHit;
-                                StateTime = 0;
+                                if (State != States.Die)
+                                {
+                                    State = States.AngryGetHit;
+                                    StateTime = 0;
+                                }
                                 shot.InflictedDamage = true;
                             }
                             else
@@ -253,8 +256,11 @@ namespace Assets.Scripts.Bosses
                             if ((FacesRight && shot.VelocityX > 0 && shot.PositionY > this.PositionY - 15.0f) || (!FacesRight && shot.VelocityX < 0 && shot.PositionY > this.PositionY - 15.0f))
                             {
                                 this.BeingHit(shot);
-                                State = States.AngryGetHit;
-                                StateTime = 0;
+                                if (State != States.Die)
+                                {
+                                    State = States.AngryGetHit;
+                                    StateTime = 0;
+                                }
                                 shot.InflictedDamage = true;
                             }
                             else

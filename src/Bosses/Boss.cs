@@ -126,12 +126,19 @@ namespace Assets.Scripts.Bosses
             if (wasFlickering && !Flicker && Render) Animator.gameObject.SetActive(true);
         }
 
-        /// <summary>Starts the death: no more hits, and RenderBoss plays the dying clips.</summary>
+        /// <summary>
+        /// Starts the death: no more hits, and RenderBoss plays the dying clips. The flow goes to
+        /// Die too, since most moves set their own State each frame and would replace it.
+        /// </summary>
         public override void Die()
         {
             Dying = true;
             State = States.Die;
             StateTime = 0;
+            FlowState = FlowStates.Die;
+            FlowTime = 0;
+            VelocityX = 0;
+            VelocityY = 0;
         }
 
         /// <summary>Frees a caught player at (x, y) and gives it back control and drawing.</summary>

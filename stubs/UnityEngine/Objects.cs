@@ -28,10 +28,11 @@ namespace UnityEngine
       return copy.Components.First(c => c.GetType() == original.GetType()) as T;
     }
 
+    // A destroyed object takes its children with it.
     public static void Destroy(Object obj)
     {
       if (obj is GameObject)
-        GameObject.Live.Remove(obj as GameObject);
+        GameObject.Live.RemoveAll(g => g.IsUnder(obj as GameObject));
       else if (obj is Component)
         (obj as Component).gameObject.Components.Remove(obj as Component);
     }
@@ -86,6 +87,15 @@ namespace UnityEngine
       component.gameObject = this;
       Components.Add(component);
       return component;
+    }
+
+    internal bool IsUnder(GameObject ancestor)
+    {
+      for (var t = transform; t != null; t = t.parent)
+      {
+        if (t.gameObject == ancestor) return true;
+      }
+      return false;
     }
 
     public static GameObject Find(string name)

@@ -1,0 +1,210 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Assets.Scripts;
+using Assets.Scripts.Bosses;
+using Xunit;
+
+namespace Game.Tests
+{
+  /// <summary>
+  /// The boss fights of examples/Host/scenes, with the player moved where its shots reach the boss
+  /// and the boss's lives lowered to keep each fight short.
+  /// </summary>
+  public class BossTests
+  {
+    // The player stands under the demon, which the intro holds in place while NoControl is set.
+    private static readonly string[] DEMON = { "object Player 80 -48", "object Player 400 -48" };
+    // The player stands under the cloud, which waits 5 s in its intro.
+    private static readonly string[] UNDER_CLOUD = { "object Player 80 16", "object Player 400 16" };
+    // The cloud floats at the player's height, 324 units to its right.
+    private static readonly string[] LEVEL_CLOUD = { "object EvilCloud 400 160", "object EvilCloud 400 86" };
+    // The player stands under the dragon's neck, where the four heads appear.
+    private static readonly string[] DRAGON = { "object Player 80 16", "object Player 380 16" };
+
+    /// <summary>Loads the scene with the changes, sets up each boss, and lets the player wake up.</summary>
+    private static GameFixture Load(string scene, Action<Boss> setUp, params string[][] changes)
+    {
+      var dir = new DirectoryInfo(AppContext.BaseDirectory);
+      while (!Directory.Exists(Path.Combine(dir.FullName, "examples", "Host", "scenes"))) dir = dir.Parent;
+      string text = File.ReadAllText(Path.Combine(dir.FullName, "examples", "Host", "scenes", scene + ".txt"));
+      foreach (var change in changes)
+      {
+        Assert.Contains(change[0], text);
+        text = text.Replace(change[0], change[1]);
+      }
+      var fixture = new GameFixture(text);
+      foreach (var boss in fixture.Game.Bosses)
+        setUp(boss);
+      // The player takes no input in its first frames.
+      fixture.Run("none", 10);
+      return fixture;
+    }
+
+    // No sprite made from the boss's template is left in the scene.
+    private static void AssertNothingShows(string template)
+    {
+      Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.name.StartsWith(template));
+    }
+
+    private static void Fire(GameFixture fixture, string buttons, int frames)
+    {
+      fixture.Run(buttons == "" ? "fire" : buttons + "+fire", 1);
+      fixture.Run(buttons == "" ? "none" : buttons, frames - 1);
+    }
+
+    [Fact]
+    public void BloodDemonShotDownDiesAndIsRemoved()
+    {
+      var fixture = Load("BloodDemon", b => { b.NoControl = true; b.LifeCounter.CurrentLifes = 2; }, DEMON);
+      var demon = fixture.Game.Bosses.Single();
+
+      // Sonic booms fired up, toward the demon below the slab.
+      fixture.Run("weaponleft", 1);
+      Fire(fixture, "up", 80);
+      Assert.Equal(1, demon.LifeCounter.CurrentLifes);
+      Fire(fixture, "up", 30);
+
+      Assert.True(demon.Dying);
+      Assert.Equal(Boss.States.Die, demon.State);
+      fixture.Run("none", 180);
+      Assert.Empty(fixture.Game.Bosses);
+      Assert.Contains("BloodDemon defeated", fixture.Output);
+      AssertNothingShows("Demoness");
+    }
+
+    [Fact]
+    public void EvilCloudShotDownDiesInTwoPartsAndIsRemoved()
+    {
+      var fixture = Load("EvilCloud", b => b.LifeCounter.CurrentLifes = 1, UNDER_CLOUD);
+      var cloud = fixture.Game.Bosses.Single();
+
+      Fire(fixture, "up", 30);
+
+      Assert.Equal(Boss.States.Die, cloud.State);
+      // The first part lasts 3 s, the second one clip.
+      fixture.Run("none", 170);
+      Assert.Equal(Boss.States.DieSecondPart, cloud.State);
+      fixture.Run("none", 30);
+      Assert.Empty(fixture.Game.Bosses);
+      Assert.Contains("EvilCloud defeated", fixture.Output);
+      AssertNothingShows("EvilCloud");
+    }
+
+    [Fact]
+    public void DragonHeadsShotDownDieAndAreRemovedWithTheirNecks()
+    {
+      var fixture = Load("DragonHead", b => b.LifeCounter.CurrentLifes = 1, DRAGON);
+      Assert.Equal(4, fixture.Game.Bosses.Count);
+
+      // Lightning fired up at the heads; each bolt ends on the first heads it meets.
+      fixture.Run("weaponright", 1);
+      for (int i = 0; i < 6; i++)
+        Fire(fixture, "up", 10);
+      fixture.Run("none", 60);
+
+      Assert.Empty(fixture.Game.Bosses);
+      Assert.Equal(4, Regex.Matches(fixture.Output, "DragonHead defeated").Count);
+      AssertNothingShows("Dragon");
+    }
+
+    // Its middle is clear of the left wall (x 0..16) while its side overlaps it.
+    [Fact]
+    public void BloodDemonDivingBesideAWallFailsOnlyOnTheFloor()
+    {
+      var fixture = Load("BloodDemon", b =>
+      {
+        b.PositionX = 30;
+        b.FlowState = Boss.FlowStates.Dive;
+        b.State = Boss.States.AttackDiveDescending;
+      });
+      var demon = fixture.Game.Bosses.Single();
+      for (int i = 0; i < 60 && demon.State == Boss.States.AttackDiveDescending; i++)
+        fixture.Run("none", 1);
+
+      Assert.Equal(Boss.States.AttackDiveFail, demon.State);
+      // Its top is at the slab's underside, y -16.
+      Assert.InRange(demon.PositionY + demon.Height / 2, -24f, 0f);
+    }
+
+    // Heads of the boss, unlike lone enemy heads, attack a player out of reach of their bites.
+    [Fact]
+    public void DragonHeadsSpitFireAtAFarPlayer()
+    {
+      var fixture = Load("DragonHead", b => { });
+      fixture.Run("none", 300);
+
+      Assert.Contains("DragonHead code 1 at", fixture.Output);
+    }
+
+    [Fact]
+    public void FairyDashCostsTwoLives()
+    {
+      var fixture = Load("EvilCloud", b => { }, LEVEL_CLOUD, new[] { "object Player", "object Fäy 40 16 16 16\nobject Player" });
+      var cloud = fixture.Game.Bosses.Single();
+
+      // Fire held over 1.2 s charges the fairy; letting go sends it at the cloud.
+      fixture.Run("fire", 80);
+      fixture.Run("none", 70);
+
+      Assert.Equal(18, cloud.LifeCounter.CurrentLifes);
+      Assert.Contains("sound: play fairyShot", fixture.Output);
+    }
+
+    // A second hit within Boss.INVINCIBILITY_WINDOW of the first costs nothing.
+    [Theory]
+    [InlineData(10, 19)]
+    [InlineData(80, 18)]
+    public void ASecondHitCountsOnlyAfterTheInvincibilityWindow(int framesBetweenShots, int lives)
+    {
+      var fixture = Load("EvilCloud", b => { }, UNDER_CLOUD);
+      var cloud = fixture.Game.Bosses.Single();
+
+      Fire(fixture, "up", framesBetweenShots);
+      Fire(fixture, "up", 30);
+
+      Assert.Equal(lives, cloud.LifeCounter.CurrentLifes);
+    }
+
+    // At 15 lives the cloud enrages after its intro; then only lightning hurts it.
+    [Theory]
+    [InlineData("weaponleft", 15, true)]
+    [InlineData("weaponright", 14, false)]
+    public void AnAngryCloudBlocksAllButLightning(string weapon, int lives, bool blocked)
+    {
+      var fixture = Load("EvilCloud", b => b.LifeCounter.CurrentLifes = 15, LEVEL_CLOUD);
+      var cloud = fixture.Game.Bosses.Single();
+      fixture.Run(weapon, 1);
+      for (int i = 0; i < 400 && cloud.State != Boss.States.Angry; i++)
+        fixture.Run("none", 1);
+      Assert.Equal(Boss.States.Angry, cloud.State);
+
+      for (int i = 0; i < 20 && cloud.LifeCounter.CurrentLifes == 15 && !fixture.Output.Contains("sound: play shield"); i++)
+        Fire(fixture, "", 15);
+
+      Assert.Equal(lives, cloud.LifeCounter.CurrentLifes);
+      Assert.Equal(blocked, fixture.Output.Contains("sound: play shield"));
+    }
+
+    // The start sets AllReady on the heads only once every living head is ready, and a ready head
+    // calls the others to the super power.
+    [Theory]
+    [InlineData(3, false, false)]
+    [InlineData(4, false, true)]
+    [InlineData(3, true, true)]
+    public void DragonHeadsGetAllReadyOnlyOnceEveryLivingHeadIsReady(int readyHeads, bool fourthDies, bool allReady)
+    {
+      var fixture = Load("DragonHead", b => { });
+      var heads = fixture.Game.Bosses.Cast<DragonHead>().ToList();
+      if (fourthDies) heads[3].Die();
+      for (int i = 0; i < readyHeads; i++)
+        heads[i].ReadyForSuperPower = true;
+
+      fixture.Run("none", 1);
+
+      Assert.All(heads.Take(3), h => Assert.Equal(allReady, h.AllReady));
+      Assert.Equal(!allReady, heads[3].NextSuperPower);
+    }
+  }
+}
