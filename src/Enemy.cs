@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Assets.Scripts
 {
   /// <summary>An enemy of the level. It has no behaviour of its own here: NPCs kill it.</summary>
