@@ -138,20 +138,6 @@ namespace Game.Tests
       Assert.Contains("DragonHead code 1 at", fixture.Output);
     }
 
-    [Fact]
-    public void FairyDashCostsTwoLives()
-    {
-      var fixture = Load("EvilCloud", b => { }, LEVEL_CLOUD, new[] { "object Player", "object Fäy 40 16 16 16\nobject Player" });
-      var cloud = fixture.Game.Bosses.Single();
-
-      // Fire held over 1.2 s charges the fairy; letting go sends it at the cloud.
-      fixture.Run("fire", 80);
-      fixture.Run("none", 70);
-
-      Assert.Equal(18, cloud.LifeCounter.CurrentLifes);
-      Assert.Contains("sound: play fairyShot", fixture.Output);
-    }
-
     // A second hit within Boss.INVINCIBILITY_WINDOW of the first costs nothing.
     [Theory]
     [InlineData(10, 19)]

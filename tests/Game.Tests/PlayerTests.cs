@@ -163,6 +163,8 @@ namespace Game.Tests
         Assert.Equal(5, pixels.Count);
         Assert.All(pixels, p => Assert.Equal(colours[weapon], p.Sprite.color));
       }
+      fixture.Run("none", 10);
+      Assert.DoesNotContain(Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.name == "WhitePixel(Clone)");
 
       fixture.Run("up+fire", 1);
       var up = fixture.Game.Shots.Last();

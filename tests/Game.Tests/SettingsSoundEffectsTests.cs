@@ -160,24 +160,5 @@ namespace Game.Tests
       Assert.Contains("sound: play playerJump (1)", fixture.Output);
       Assert.Contains("sound: play playerAttack (1)", fixture.Output);
     }
-
-    [Fact]
-    public void ChangingWeaponBurstsPixelsOfTheNewWeaponsColour()
-    {
-      var fixture = new GameFixture(GameFixture.FLOOR + "player 5 3 1\nobject Player 48 16 32 32\n" +
-        "object WhitePixel -200 -200 1 1\n");
-      fixture.Run("none", 30);
-
-      fixture.Run("weaponright", 1);
-
-      Assert.Equal(Player.AttackStates.Lightning, fixture.Player.AttackState);
-      var pixels = Object.FindObjectsOfType<tk2dSpriteAnimator>().Where(a => a.name == "WhitePixel(Clone)").ToList();
-      Assert.Equal(5, pixels.Count);
-      Assert.All(pixels, p => Assert.Equal(NESColors.Violet1, p.Sprite.color));
-      Assert.All(pixels, p => Assert.True(System.Math.Abs(p.transform.position.x - fixture.Player.PositionX) < 10));
-
-      fixture.Run("none", 10);
-      Assert.DoesNotContain(Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.name == "WhitePixel(Clone)");
-    }
   }
 }
