@@ -43,14 +43,6 @@ namespace UnityEngine
     public float width;
     public float height;
 
-    public Rect(float x, float y, float width, float height)
-    {
-      this.x = x;
-      this.y = y;
-      this.width = width;
-      this.height = height;
-    }
-
     public bool Overlaps(Rect other)
     {
       return other.x < x + width && other.x + other.width > x && other.y < y + height && other.y + other.height > y;
@@ -92,11 +84,6 @@ namespace UnityEngine
     public static Color black
     {
       get { return new Color(0f, 0f, 0f); }
-    }
-
-    public override string ToString()
-    {
-      return string.Format("RGBA({0:0.###}, {1:0.###}, {2:0.###}, {3:0.###})", r, g, b, a);
     }
   }
 }

@@ -45,9 +45,4 @@ public class tk2dTileMap : Component
     y = (int)System.Math.Floor((position.y - transform.position.y) / tileSize);
     return x >= 0 && y >= 0 && x < width && y < height;
   }
-
-  public Vector3 GetTilePosition(int x, int y)
-  {
-    return new Vector3(transform.position.x + x * tileSize, transform.position.y + y * tileSize, transform.position.z);
-  }
 }
