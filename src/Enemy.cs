@@ -1,6 +1,8 @@
 namespace Assets.Scripts
 {
-  /// <summary>An enemy of the level. It has no behaviour of its own here: NPCs kill it.</summary>
+  /// <summary>
+  /// An enemy of the level. It has no behaviour of its own here: NPCs and the player's shots kill it.
+  /// </summary>
   public class Enemy : Character
   {
     public Enemy(tk2dSpriteAnimator animator)

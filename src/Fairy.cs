@@ -314,7 +314,7 @@ namespace Assets.Scripts
 
                 // The hover point is above the player under normal gravity and below it when
                 // gravity is inverted, so the fairy sits on the player's head side.
-                if (!NormalGravity) {
+                if (!player.NormalGravity) {
                     revY = player.PositionY - 20;
                 }
 

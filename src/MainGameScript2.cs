@@ -267,9 +267,9 @@ namespace Assets.Scripts
         LogCode(boss, boss.FlowBoss(deltaTime, _player, xLeftBossWall, xRightBossWall, yMidBoss));
 
         // The demon flies through walls (its dash crosses the arena's sides); only its landing
-        // on the floor is reported.
+        // on the floor at the end of a dive is reported.
         var bloodDemon = boss as BloodDemon;
-        if (bloodDemon != null && Collisions.MeetsFloor(deltaTime, boss))
+        if (bloodDemon != null && boss.State == Boss.States.AttackDiveDescending && Collisions.MeetsFloor(deltaTime, boss))
           bloodDemon.CollidedWithFloor = true;
 
         boss.PositionX += boss.VelocityX * deltaTime;
@@ -296,6 +296,14 @@ namespace Assets.Scripts
 
     private void CheckHits()
     {
+      foreach (var enemy in _enemies.Where(e => !e.Dying))
+      {
+        var shot = _shots.FirstOrDefault(s => !s.Collided && s.GetRect().Overlaps(enemy.GetRect()));
+        if (shot == null) continue;
+        enemy.Die(true, true);
+        shot.Collided = true;
+      }
+
       foreach (var boss in _bosses)
       {
         foreach (var shot in _shots)

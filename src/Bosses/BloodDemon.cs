@@ -231,7 +231,7 @@ namespace Assets.Scripts.Bosses
                     // IceFirePotion hit is blocked.
                     if (_angry && shot.ShotType == Shot.Type.IceFirePotion)
                     {
-                        if(NormalGravity == false)
+                        if(NormalGravity == true)
                         {
                             if ((FacesRight && shot.VelocityX > 0 && shot.PositionY < this.PositionY + 15.0f) || (!FacesRight && shot.VelocityX < 0 && shot.PositionY < this.PositionY + 15.0f))
                             {

@@ -109,7 +109,8 @@ namespace Game.Tests
       AssertNothingShows("Dragon");
     }
 
-    // Its middle is clear of the left wall (x 0..16) while its side overlaps it.
+    // Its middle is clear of the left wall (x 0..16) while its side overlaps it. The landing is
+    // not carried over to the next dive.
     [Fact]
     public void BloodDemonDivingBesideAWallFailsOnlyOnTheFloor()
     {
@@ -126,6 +127,12 @@ namespace Game.Tests
       Assert.Equal(Boss.States.AttackDiveFail, demon.State);
       // Its top is at the slab's underside, y -16.
       Assert.InRange(demon.PositionY + demon.Height / 2, -24f, 0f);
+
+      demon.State = Boss.States.AttackDiveAscending;
+      for (int i = 0; i < 300 && demon.State == Boss.States.AttackDiveAscending; i++)
+        fixture.Run("none", 1);
+      fixture.Run("none", 3);
+      Assert.Equal(Boss.States.AttackDiveDescending, demon.State);
     }
 
     // Heads of the boss, unlike lone enemy heads, attack a player out of reach of their bites.
@@ -151,6 +158,41 @@ namespace Game.Tests
       Fire(fixture, "up", 30);
 
       Assert.Equal(lives, cloud.LifeCounter.CurrentLifes);
+    }
+
+    // With its shield up the demon breaks only to ice-fire that travels the way it faces: thrown
+    // from just past its middle, early in a jump toward it, on the player's side.
+    [Theory]
+    [InlineData("up+right", 19, false)]
+    [InlineData("up+left", 20, true)]
+    public void AShieldedDemonBreaksOnlyToIceFireFromBehind(string aim, int lives, bool blocked)
+    {
+      var fixture = Load("BloodDemon", b => b.NoControl = true, DEMON);
+      var demon = fixture.Game.Bosses.Single();
+      var player = fixture.Player;
+      // The player lands back on the slab after the gravity flip. The demon comes as near as it
+      // keeps from the player.
+      fixture.Run("none", 60);
+      demon.PositionY = player.PositionY - 85;
+      fixture.Run("weaponright", 1);
+      fixture.Run("none", 1);
+      fixture.Run("weaponright", 1);
+      // Its next move is rolled until it raises the shield.
+      for (int i = 0; i < 500 && !fixture.Output.Contains("sound: play activateShield"); i++)
+      {
+        demon.FlowState = Boss.FlowStates.Transition;
+        fixture.Run("none", 1);
+      }
+      Assert.Equal(Boss.FlowStates.Angry, demon.FlowState);
+
+      for (int i = 0; i < 30 && player.PositionY > -55; i++)
+        fixture.Run("jump", 1);
+      demon.PositionX = player.PositionX - 2;
+      fixture.Run("jump+" + aim + "+fire", 1);
+      fixture.Run("jump", 30);
+
+      Assert.Equal(lives, demon.LifeCounter.CurrentLifes);
+      Assert.Equal(blocked, fixture.Output.Contains("sound: play shield"));
     }
 
     // At 15 lives the cloud enrages after its intro; then only lightning hurts it.

@@ -16,9 +16,12 @@ namespace Game.Tests
     /// A scene with the Demoness held in her intro (NoControl), so she stands still and her
     /// random moves don't decide when she is touched.
     /// </summary>
-    private static GameFixture BossScene(string player, string extra = "")
+    private static GameFixture BossScene(string player, string extra = "", bool lowerWorld = false)
     {
-      var fixture = new GameFixture(GameFixture.FLOOR + player + "object Player 48 16 32 32\n" + DEMONESS + extra);
+      string scene = player + "object Player 48 16 32 32\n" + DEMONESS + extra;
+      // Under the slab, upside down.
+      if (lowerWorld) scene = scene.Replace(" 16 32 32", " -48 32 32").Replace(" 16 48 48", " -48 48 48").Replace(" 40 16 16", " -40 16 16");
+      var fixture = new GameFixture(GameFixture.FLOOR + scene);
       fixture.Game.Bosses.Single().NoControl = true;
       return fixture;
     }
@@ -77,18 +80,21 @@ namespace Game.Tests
       Assert.Equal("A Dying", player.Animator.CurrentClip.name);
     }
 
+    // The fairy hovers on the player's head side: above it, or below it in the lower world.
     [Theory]
-    [InlineData(false, "A Waking Up")]
-    [InlineData(true, "Reviving")]
-    public void TheDyingClipEndsInAReviveThatRefillsTheHeartsAndCostsASuperLife(bool withFairy, string wakingClip)
+    [InlineData(false, "A Waking Up", false)]
+    [InlineData(true, "Reviving", false)]
+    [InlineData(true, "Reviving", true)]
+    public void TheDyingClipEndsInAReviveThatRefillsTheHeartsAndCostsASuperLife(bool withFairy, string wakingClip, bool lowerWorld)
     {
-      var fixture = BossScene("player 1 3 0\n", withFairy ? FAIRY : "");
+      var fixture = BossScene("player 1 3 0\n", withFairy ? FAIRY : "", lowerWorld);
       var player = fixture.Player;
       Assert.True(RunUntil(fixture, "right", () => player.Dead, 120));
       Assert.True(RunUntil(fixture, "none", () => player.PlayerState == Player.PlayerStates.Waking, 60));
       Assert.Equal(2, player.SuperLifeCounter.CurrentLifes);
 
       bool wakingClipPlayed = RunUntil(fixture, "none", () => player.Animator.CurrentClip.name == wakingClip, 120);
+      if (withFairy) Assert.Equal(lowerWorld, fixture.Game.Fairy.PositionY < player.PositionY);
       Assert.True(RunUntil(fixture, "none", () => !player.Dead, 180));
 
       Assert.True(wakingClipPlayed);

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Assets.Scripts;
 using UnityEngine;
 using Xunit;
@@ -143,10 +144,11 @@ namespace Game.Tests
       Assert.True(potion.VelocityY > 0);
     }
 
+    // The first shot to reach the enemy kills it; the others pass the dying enemy.
     [Fact]
     public void EachWeaponFiresAndChangingWeaponBurstsInItsColour()
     {
-      var fixture = Start(GameFixture.FLOOR + PlayerAt(48, 3));
+      var fixture = Start(GameFixture.FLOOR + PlayerAt(48, 3) + "object Enemy1 200 28 24 24\n");
       var types = new[] { Shot.Type.Potion, Shot.Type.LightningPotion, Shot.Type.IceFirePotion, Shot.Type.SonicBoomPlayer };
       var colours = new[] { NESColors.Violet1, NESColors.Blue4, NESColors.Teal1, NESColors.Red1 };
       fixture.Run("none", 15);
@@ -165,6 +167,9 @@ namespace Game.Tests
       }
       fixture.Run("none", 10);
       Assert.DoesNotContain(Object.FindObjectsOfType<tk2dSpriteAnimator>(), a => a.name == "WhitePixel(Clone)");
+      Assert.True(fixture.Game.Enemies.Single().Dying);
+      Assert.Equal(100, MainGameScript2._score);
+      Assert.Single(Regex.Matches(fixture.Output, "sound: play enemyDie"));
 
       fixture.Run("up+fire", 1);
       var up = fixture.Game.Shots.Last();
