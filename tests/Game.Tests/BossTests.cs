@@ -121,16 +121,14 @@ namespace Game.Tests
         b.State = Boss.States.AttackDiveDescending;
       });
       var demon = fixture.Game.Bosses.Single();
-      for (int i = 0; i < 60 && demon.State == Boss.States.AttackDiveDescending; i++)
-        fixture.Run("none", 1);
+      fixture.RunUntil("none", () => demon.State != Boss.States.AttackDiveDescending, 60);
 
       Assert.Equal(Boss.States.AttackDiveFail, demon.State);
       // Its top is at the slab's underside, y -16.
       Assert.InRange(demon.PositionY + demon.Height / 2, -24f, 0f);
 
       demon.State = Boss.States.AttackDiveAscending;
-      for (int i = 0; i < 300 && demon.State == Boss.States.AttackDiveAscending; i++)
-        fixture.Run("none", 1);
+      fixture.RunUntil("none", () => demon.State != Boss.States.AttackDiveAscending, 300);
       fixture.Run("none", 3);
       Assert.Equal(Boss.States.AttackDiveDescending, demon.State);
     }
@@ -185,8 +183,7 @@ namespace Game.Tests
       }
       Assert.Equal(Boss.FlowStates.Angry, demon.FlowState);
 
-      for (int i = 0; i < 30 && player.PositionY > -55; i++)
-        fixture.Run("jump", 1);
+      fixture.RunUntil("jump", () => player.PositionY <= -55, 30);
       demon.PositionX = player.PositionX - 2;
       fixture.Run("jump+" + aim + "+fire", 1);
       fixture.Run("jump", 30);
@@ -204,8 +201,7 @@ namespace Game.Tests
       var fixture = Load("EvilCloud", b => b.LifeCounter.CurrentLifes = 15, LEVEL_CLOUD);
       var cloud = fixture.Game.Bosses.Single();
       fixture.Run(weapon, 1);
-      for (int i = 0; i < 400 && cloud.State != Boss.States.Angry; i++)
-        fixture.Run("none", 1);
+      fixture.RunUntil("none", () => cloud.State == Boss.States.Angry, 400);
       Assert.Equal(Boss.States.Angry, cloud.State);
 
       for (int i = 0; i < 20 && cloud.LifeCounter.CurrentLifes == 15 && !fixture.Output.Contains("sound: play shield"); i++)

@@ -67,6 +67,17 @@ namespace Game.Tests
       Capture(() => { Host.Program.Run(Game, buttons, frames); return 0; });
     }
 
+    /// <summary>Runs single frames with the buttons held until the condition holds; false if it never does.</summary>
+    public bool RunUntil(string buttons, Func<bool> condition, int maxFrames)
+    {
+      for (int i = 0; i < maxFrames; i++)
+      {
+        if (condition()) return true;
+        Run(buttons, 1);
+      }
+      return condition();
+    }
+
     private T Capture<T>(Func<T> action)
     {
       var console = Console.Out;

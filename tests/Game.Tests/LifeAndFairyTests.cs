@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Scripts;
@@ -26,17 +25,6 @@ namespace Game.Tests
       return fixture;
     }
 
-    /// <summary>Runs single frames with the buttons held until the condition holds; false if it never does.</summary>
-    private static bool RunUntil(GameFixture fixture, string buttons, Func<bool> condition, int maxFrames)
-    {
-      for (int i = 0; i < maxFrames; i++)
-      {
-        if (condition()) return true;
-        fixture.Run(buttons, 1);
-      }
-      return condition();
-    }
-
     private static int Count(string output, string text)
     {
       return Regex.Matches(output, Regex.Escape(text)).Count;
@@ -48,7 +36,7 @@ namespace Game.Tests
       var fixture = BossScene("player 5 3 0\n");
       var player = fixture.Player;
 
-      Assert.True(RunUntil(fixture, "right", () => player.LifeCounter.CurrentLifes < 5, 120));
+      Assert.True(fixture.RunUntil("right", () => player.LifeCounter.CurrentLifes < 5, 120));
       float hitX = player.PositionX;
       fixture.Run("right", 20);
 
@@ -68,10 +56,10 @@ namespace Game.Tests
       // Each hit knocks the player back; it waits out the invincibility, then walks in again.
       for (int hearts = 4; hearts > 0; hearts--)
       {
-        Assert.True(RunUntil(fixture, "right", () => player.LifeCounter.CurrentLifes == hearts, 120));
+        Assert.True(fixture.RunUntil("right", () => player.LifeCounter.CurrentLifes == hearts, 120));
         fixture.Run("none", 140);
       }
-      Assert.True(RunUntil(fixture, "right", () => player.Dead, 120));
+      Assert.True(fixture.RunUntil("right", () => player.Dead, 120));
 
       Assert.Equal(5, Count(fixture.Output, "sound: play playerHurt"));
       Assert.Equal(0, player.LifeCounter.CurrentLifes);
@@ -89,13 +77,13 @@ namespace Game.Tests
     {
       var fixture = BossScene("player 1 3 0\n", withFairy ? FAIRY : "", lowerWorld);
       var player = fixture.Player;
-      Assert.True(RunUntil(fixture, "right", () => player.Dead, 120));
-      Assert.True(RunUntil(fixture, "none", () => player.PlayerState == Player.PlayerStates.Waking, 60));
+      Assert.True(fixture.RunUntil("right", () => player.Dead, 120));
+      Assert.True(fixture.RunUntil("none", () => player.PlayerState == Player.PlayerStates.Waking, 60));
       Assert.Equal(2, player.SuperLifeCounter.CurrentLifes);
 
-      bool wakingClipPlayed = RunUntil(fixture, "none", () => player.Animator.CurrentClip.name == wakingClip, 120);
+      bool wakingClipPlayed = fixture.RunUntil("none", () => player.Animator.CurrentClip.name == wakingClip, 120);
       if (withFairy) Assert.Equal(lowerWorld, fixture.Game.Fairy.PositionY < player.PositionY);
-      Assert.True(RunUntil(fixture, "none", () => !player.Dead, 180));
+      Assert.True(fixture.RunUntil("none", () => !player.Dead, 180));
 
       Assert.True(wakingClipPlayed);
       Assert.Equal(Player.MAX_LIFES, player.LifeCounter.CurrentLifes);
@@ -112,9 +100,9 @@ namespace Game.Tests
     {
       var fixture = BossScene("player 1 1 0\n");
       var player = fixture.Player;
-      Assert.True(RunUntil(fixture, "right", () => player.Dead, 120));
+      Assert.True(fixture.RunUntil("right", () => player.Dead, 120));
 
-      Assert.True(RunUntil(fixture, "none", () => fixture.Game.GameOver, 60));
+      Assert.True(fixture.RunUntil("none", () => fixture.Game.GameOver, 60));
       fixture.Run("left", 120);
 
       Assert.Contains("Game over", fixture.Output);
@@ -153,7 +141,7 @@ namespace Game.Tests
 
       fixture.Run("none", 1);
       Assert.True(fairy.Dashing);
-      Assert.True(RunUntil(fixture, "none", () => !fairy.Dashing, 120));
+      Assert.True(fixture.RunUntil("none", () => !fairy.Dashing, 120));
 
       Assert.Equal(MainGameScript2.BLOOD_DEMON_LIFES - 2, boss.LifeCounter.CurrentLifes);
       Assert.Equal(1, Count(fixture.Output, "sound: play bossHurt"));
@@ -168,9 +156,9 @@ namespace Game.Tests
       fixture.Run("none", 12);
       fixture.Run("fire", 80);
 
-      Assert.True(RunUntil(fixture, "right", () => player.Dead, 60));
+      Assert.True(fixture.RunUntil("right", () => player.Dead, 60));
       Assert.True(fairy.Dashing);
-      Assert.True(RunUntil(fixture, "none", () => !player.Dead, 600));
+      Assert.True(fixture.RunUntil("none", () => !player.Dead, 600));
       fixture.Run("fire", 30);
 
       Assert.False(fairy.Dashing);
