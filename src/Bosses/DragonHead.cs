@@ -281,6 +281,10 @@ namespace Assets.Scripts.Bosses
                     // acts resets StateTime so the timer starts again.
                     if (StateTime > 2.0f)
                     {
+                        // The clip of an earlier attack may have set the flag; the spit charge
+                        // must not read it.
+                        _animationFinished = false;
+
                         //Acción
                         if (_nextSuperPower)
                         {

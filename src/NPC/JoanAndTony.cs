@@ -96,19 +96,19 @@ namespace Assets.Scripts.NPC
             }
             else if (this.NPCState == State.GobanFlying)
             {
-                // The board rises 1 unit a frame for 0.3 s and then falls 1 unit a frame until 0.7
-                // s, so the arc's height depends on frame rate. A frame with StateTime exactly 0.3
-                // skips both branches and ends the flight early.
+                // The board rises 60 units a second for 0.3 s and then falls 60 units a second until
+                // 0.7 s, drifting right at 30. A frame with StateTime exactly 0.3 skips both branches
+                // and ends the flight early.
                 if (this.StateTime < 0.3f)
                 {
-                    this._goban.transform.position = new Vector3(this._goban.transform.position.x + 0.5f,
-                    this._goban.transform.position.y + 1f,
+                    this._goban.transform.position = new Vector3(this._goban.transform.position.x + 30f * deltaTime,
+                    this._goban.transform.position.y + 60f * deltaTime,
                     this._goban.transform.position.z);
                 }
                 else if (this.StateTime > .3f && this.StateTime < 0.7f)
                 {
-                    this._goban.transform.position = new Vector3(this._goban.transform.position.x + 0.5f,
-                    this._goban.transform.position.y - 1f,
+                    this._goban.transform.position = new Vector3(this._goban.transform.position.x + 30f * deltaTime,
+                    this._goban.transform.position.y - 60f * deltaTime,
                     this._goban.transform.position.z);
                 }
                 else

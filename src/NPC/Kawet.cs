@@ -14,7 +14,7 @@ namespace Assets.Scripts.NPC
         private const float WALKING_SPEED = 30;
         private const float RUNNING_SPEED = 130;
         /// <summary>
-        /// Vertical reach for the touch check. It is passed as the first range argument.
+        /// Horizontal reach for the touch check; TOUCH_DISTANCE_Y is the vertical one.
         /// </summary>
         private const float TOUCH_DISTANCE_X = 5;
         private const float TOUCH_DISTANCE_Y = 20;
@@ -62,7 +62,7 @@ namespace Assets.Scripts.NPC
             {
                 if(this.NPCState == State.Chest)
                 {
-                    if(this.CRPWithMe(player, Kawet.TOUCH_DISTANCE_Y, 40, true))
+                    if(this.CRPWithMe(player, Kawet.TOUCH_DISTANCE_X, Kawet.TOUCH_DISTANCE_Y, true))
                     {
                         this.NPCState = State.Surprise;
                         this.StateTime = 0;
@@ -150,7 +150,7 @@ namespace Assets.Scripts.NPC
                 {
                     this.VelocityX = 0;
                     // The sound waits 0.05 s into the sneeze and plays once per sneeze. The flag
-                    // is cleared when the clip ends.
+                    // is cleared when the clip ends or a new sneeze breaks in.
                     if(this.StateTime > 0.05f && !this._soundedAlready)
                     {
                         SoundAssets.PlaySound("atchisKawet");
@@ -207,6 +207,7 @@ namespace Assets.Scripts.NPC
                     this._state = 2;
                     this.NPCState = State.StandingUp;
                     this._animationFinished = false;
+                    this._soundedAlready = false;
                     this.StateTime = 0;
                 }
             }

@@ -109,6 +109,7 @@ namespace Assets.Scripts.NPC
                     if (!_showEffectTwo)
                     {
                         _showEffectTwo = true;
+                        _animationFinished = false;
                         StateTime = 0.0f;
                     }
                     else

@@ -143,6 +143,28 @@ namespace Game.Tests
       Assert.Contains("DragonHead code 1 at", fixture.Output);
     }
 
+    // The clip of a finished bite leaves no mark that cuts short the charge of a later spit.
+    [Fact]
+    public void ADragonHeadChargesItsSpitAfterABite()
+    {
+      var fixture = Load("DragonHead", b => { });
+      var head = (DragonHead)fixture.Game.Bosses.First();
+      fixture.RunUntil("none", () => head.State == Boss.States.Walking, 300);
+      head.State = Boss.States.PrepareAttackIce;
+      Assert.True(fixture.RunUntil("none", () => head.State == Boss.States.Walking, 600));
+      // Its next move is rolled until it is the spit, whatever the other heads call for.
+      for (int i = 0; i < 100 && head.State != Boss.States.PrepareAttackFire; i++)
+      {
+        head.State = Boss.States.Walking;
+        head.NextSuperPower = false;
+        head.StateTime = 2.1f;
+        fixture.Run("none", 1);
+      }
+      fixture.Run("none", 1);
+
+      Assert.Equal(Boss.States.PrepareAttackFire, head.State);
+    }
+
     // A second hit within Boss.INVINCIBILITY_WINDOW of the first costs nothing.
     [Theory]
     [InlineData(10, 19)]

@@ -27,7 +27,7 @@ namespace Game.Tests
     [InlineData("object IndyDog 100 32 32 32\nobject Fäy 20 40 16 16", "none", 1400, NPC.State.Recovered, 0)]
     [InlineData("object MayorJorge 100 32 32 32", "none", 1, NPC.State.Urging, 1)]
     [InlineData("object SocksieCat 100 24 24 16", "none", 1, NPC.State.Running, 2)]
-    [InlineData("object Kawet 70 32 32 32", "none", 1, NPC.State.Surprise, 4)]
+    [InlineData("object Kawet 66 32 32 32", "none", 1, NPC.State.Surprise, 4)]
     [InlineData("object Ninja 100 32 32 32", "none", 1, NPC.State.Running, 8)]
     [InlineData("object Alchemist 120 32 32 32", "none", 1, NPC.State.StandingUp, 10)]
     [InlineData("object Angel 64 102 32 32", "up+fire", 8, NPC.State.Unchained, 12)]
