@@ -23,7 +23,7 @@ namespace Assets.Scripts
     private tk2dSpriteAnimator[] _glitter = new tk2dSpriteAnimator[NUMBER_OF_GLITTERS];
     private float[] _sineTime = new float[NUMBER_OF_GLITTERS];
     private float[] _glitterZ = new float[NUMBER_OF_GLITTERS];
-    private int _numbersOfUpdates2 = 0;
+    private int _numberOfUpdates = 0;
     private Counter _counter = null;
     private Counter _superLifeCounter = null;
     private bool _shooting = false;
@@ -373,12 +373,11 @@ namespace Assets.Scripts
       this.PositionY = this.Animator.transform.position.y;
 
       // The first nine updates after creation only sync position and then return, so the rest of
-      // the logic starts on the tenth frame. After 10000 updates the counter drops back to 10 (the
-      // value of MAX_SUPERLIFES) so it never overflows and the warm-up never repeats.
-      this._numbersOfUpdates2++;
-      if (this._numbersOfUpdates2 > 10000)
-        this._numbersOfUpdates2 = MAX_SUPERLIFES;
-      else if (this._numbersOfUpdates2 < MAX_SUPERLIFES)
+      // the logic starts on the tenth frame. After 10000 updates the counter drops back to 10 so it never overflows and the warm-up never repeats.
+      this._numberOfUpdates++;
+      if (this._numberOfUpdates > 10000)
+        this._numberOfUpdates = 10;
+      else if (this._numberOfUpdates < 10)
         return;
 
       // Horizontal speed is rebuilt from input every frame, which is why Move adds MOVE_VELOCITY
@@ -456,7 +455,7 @@ namespace Assets.Scripts
     {
       if (ActivateParalisis)
       {
-        if ((Grounded == true && !_shooting) || (Grounded == true && PlayerState == PlayerStates.AttackingFalling))
+        if ((Grounded && !_shooting) || (Grounded && PlayerState == PlayerStates.AttackingFalling))
         {
           if (PlayerState != PlayerStates.Victory)
           {
@@ -489,29 +488,29 @@ namespace Assets.Scripts
         float resultGlitterX = 0;
         float resultGlitterY = 0;
 
-        float oldStartXGlitter = Animator.transform.position.x;
+        float startXGlitter = Animator.transform.position.x;
         float startYGlitter = Animator.transform.position.y - Height / 2 + Height / (NUMBER_OF_GLITTERS + 1) * i + 8;
 
-        float height = 0;
-        float width = 0;
+        float sine = 0;
+        float cosine = 0;
 
-        height = (float) Math.Sin(2 * Math.PI * this._sineTime[i]);
-        width = (float) Math.Cos(2 * Math.PI * (this._sineTime[i] / 2));
+        sine = (float) Math.Sin(2 * Math.PI * this._sineTime[i]);
+        cosine = (float) Math.Cos(2 * Math.PI * (this._sineTime[i] / 2));
 
         this._sineTime[i] += deltaTime / 2 * 2.4f + 0.0002f * (i + 1);
 
         // The net amplitude is 5 × sine: about 11 px sideways after the 2.2 factor, and 5 px
         // vertically. Odd-indexed glitters mirror horizontally.
-        float heightOffset = 20f * height - 15f * height;
-        float widthOffset = 20f * width - 15f * width;
+        float offsetX = 20f * sine - 15f * sine;
+        float offsetY = 20f * cosine - 15f * cosine;
 
         // Glitters move in front of the body at the top of their wave and behind it at the bottom.
         // They keep that depth in between.
-        if (height > 0.9f) _glitterZ[i] = this.Animator.transform.position.z + 0.01f;
-        else if (height < -0.9f) _glitterZ[i] = this.Animator.transform.position.z - 0.01f;
+        if (sine > 0.9f) _glitterZ[i] = this.Animator.transform.position.z + 0.01f;
+        else if (sine < -0.9f) _glitterZ[i] = this.Animator.transform.position.z - 0.01f;
 
-        resultGlitterX = oldStartXGlitter + heightOffset * 2.2f * (i % 2 == 0 ? 1 : -1);
-        resultGlitterY = startYGlitter + widthOffset;
+        resultGlitterX = startXGlitter + offsetX * 2.2f * (i % 2 == 0 ? 1 : -1);
+        resultGlitterY = startYGlitter + offsetY;
 
         this._glitter[i].transform.position = new Vector3(resultGlitterX, resultGlitterY, _glitterZ[i]);
       }
@@ -717,13 +716,10 @@ namespace Assets.Scripts
 
     private void ChangeAttack(int direction)
     {
-      bool isGravityNormal = true;
-      if (NormalGravity == false) isGravityNormal = false;
-
       // The previous burst is hidden before a new one is made, so rapid switching leaves only one.
       if (_pixelEffect != null) _pixelEffect.HideAll();
 
-      _pixelEffect = new Effects.PixelsEffect("WhitePixel", -0.12f, 5, 120, 0.97f, 5, 20, 0.98f, 5, 0.1f, isGravityNormal, false, true);
+      _pixelEffect = new Effects.PixelsEffect("WhitePixel", -0.12f, 5, 120, 0.97f, 5, 20, 0.98f, 5, 0.1f, NormalGravity, false, true);
 
       // Switching cycles through as many weapons as _haveWeapon allows: 1 toggles
       // potion/lightning, 2 cycles three and 3 cycles all four. At 0 only the pixel burst plays.
@@ -1058,7 +1054,7 @@ namespace Assets.Scripts
     private bool CheckDownPressedInversion()
     {
       bool returnValue = false;
-      bool invertYAxisConfig = SaveLoad.savedSettings.invertYAxis == 1 ? true : false;
+      bool invertYAxisConfig = SaveLoad.savedSettings.invertYAxis == 1;
 
       if (!invertYAxisConfig || NormalGravity)
       {
@@ -1075,7 +1071,7 @@ namespace Assets.Scripts
     private bool CheckUpPressedInversion()
     {
       bool returnValue = false;
-      bool invertYAxisConfig = SaveLoad.savedSettings.invertYAxis == 1 ? true : false;
+      bool invertYAxisConfig = SaveLoad.savedSettings.invertYAxis == 1;
 
       if (!invertYAxisConfig || NormalGravity)
       {
@@ -1117,10 +1113,8 @@ namespace Assets.Scripts
     /// </summary>
     private void PogoKick()
     {
-      float tempJumpVelocity = JUMPVELOCITY;
-
-      if (NormalGravity) VelocityY = -tempJumpVelocity;
-      else VelocityY = tempJumpVelocity;
+      if (NormalGravity) VelocityY = -JUMPVELOCITY;
+      else VelocityY = JUMPVELOCITY;
 
       if (VelocityX != 0)
       {
@@ -1140,17 +1134,17 @@ namespace Assets.Scripts
 
     private void NormalJump(bool sound)
     {
-      float tempJumpVelocity = JUMPVELOCITY;
+      float jumpVelocity = JUMPVELOCITY;
 
       // Snow halves the jump (300 → 150); blood cuts it to 75% (225). The flags are cleared at the
       // end of every update, so the surface has to re-set them each frame.
       if (IsInSnow)
-        tempJumpVelocity = tempJumpVelocity / 2f;
+        jumpVelocity = jumpVelocity / 2f;
       else if (IsInBlood)
-        tempJumpVelocity *= 0.75f;
+        jumpVelocity *= 0.75f;
 
-      if (NormalGravity) VelocityY = tempJumpVelocity;
-      else VelocityY = -tempJumpVelocity;
+      if (NormalGravity) VelocityY = jumpVelocity;
+      else VelocityY = -jumpVelocity;
       this.Grounded = false;
       _jumps = 1;
       _playerState = PlayerStates.Jumping;
@@ -1266,10 +1260,8 @@ namespace Assets.Scripts
     /// </summary>
     private void MiniJump()
     {
-      float tempJumpVelocity = JUMPVELOCITY;
-
-      if (NormalGravity) VelocityY = tempJumpVelocity * 0.2f;
-      else VelocityY = -tempJumpVelocity * 0.2f;
+      if (NormalGravity) VelocityY = JUMPVELOCITY * 0.2f;
+      else VelocityY = -JUMPVELOCITY * 0.2f;
 
       if (FacesRight) VelocityX = -MOVE_VELOCITY;
       else VelocityX = MOVE_VELOCITY;
@@ -1310,11 +1302,9 @@ namespace Assets.Scripts
 
     public void DoubleJump()
     {
-      float tempJumpVelocity = JUMPVELOCITY;
-
       // The double jump is 0.75 × 300 = 225 units/s.
-      if (NormalGravity) VelocityY = tempJumpVelocity * 0.75f;
-      else VelocityY = -tempJumpVelocity * 0.75f;
+      if (NormalGravity) VelocityY = JUMPVELOCITY * 0.75f;
+      else VelocityY = -JUMPVELOCITY * 0.75f;
       this.Grounded = false;
       _jumps = 2;
       _playerState = PlayerStates.DoubleJumping;
@@ -1638,8 +1628,7 @@ namespace Assets.Scripts
         }
         else
         {
-          if (NormalGravity) y = PositionY;
-          else y = PositionY;
+          y = PositionY;
         }
 
         shot.InitializeIceFire(x, y, FacesRight, NormalGravity, direction);
@@ -1828,23 +1817,21 @@ namespace Assets.Scripts
 
     private void RenderPotionMaster()
     {
-      object returnValue = null;
-
       if (AttackState == AttackStates.NormalPotion)
       {
-        returnValue = TakeNormalPotionColour();
+        TakeNormalPotionColour();
       }
       else if (AttackState == AttackStates.Lightning)
       {
-        returnValue = TakeLightningColour();
+        TakeLightningColour();
       }
       else if (AttackState == AttackStates.IceFire)
       {
-        returnValue = TakeIceFireColour();
+        TakeIceFireColour();
       }
       else if (AttackState == AttackStates.Dash)
       {
-        returnValue = TakeDashColour();
+        TakeDashColour();
       }
 
       RenderGlitter();
@@ -1903,9 +1890,9 @@ namespace Assets.Scripts
         case PlayerStates.Walking:
           if (Animator.IsPlaying("A Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("A Walking");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
           else
           {
@@ -1965,9 +1952,9 @@ namespace Assets.Scripts
           {
             // Swapping between walking and walking-attack legs keeps the clip time, so the step
             // cycle does not jump.
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("A Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -1982,9 +1969,9 @@ namespace Assets.Scripts
 
           if (!Animator.IsPlaying("A Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("A Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -2185,9 +2172,9 @@ namespace Assets.Scripts
         case PlayerStates.Walking:
           if (Animator.IsPlaying("B Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("B Walking");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
           else
           {
@@ -2243,9 +2230,9 @@ namespace Assets.Scripts
 
           if (!Animator.IsPlaying("B Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("B Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -2259,9 +2246,9 @@ namespace Assets.Scripts
 
           if (!Animator.IsPlaying("B Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("B Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -2465,9 +2452,9 @@ namespace Assets.Scripts
         case PlayerStates.Walking:
           if (Animator.IsPlaying("C Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("C Walking");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
           else
           {
@@ -2523,9 +2510,9 @@ namespace Assets.Scripts
 
           if (!Animator.IsPlaying("C Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("C Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -2539,9 +2526,9 @@ namespace Assets.Scripts
 
           if (!Animator.IsPlaying("C Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("C Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -2755,9 +2742,9 @@ namespace Assets.Scripts
         case PlayerStates.Walking:
           if (Animator.IsPlaying("D Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("D Walking");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
           else
           {
@@ -2813,9 +2800,9 @@ namespace Assets.Scripts
 
           if (!Animator.IsPlaying("D Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("D Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -2829,9 +2816,9 @@ namespace Assets.Scripts
 
           if (!Animator.IsPlaying("D Walking Attack Legs"))
           {
-            float time2 = Animator.ClipTimeSeconds;
+            float clipTime = Animator.ClipTimeSeconds;
             Animator.Play("D Walking Attack Legs");
-            Animator.PlayFrom(time2);
+            Animator.PlayFrom(clipTime);
           }
 
           break;
@@ -3341,17 +3328,17 @@ namespace Assets.Scripts
       {
         // Landing dust is spawned only on the air-to-ground transition, and not when landing on a
         // frozen enemy.
-        bool temp = base.Grounded;
+        bool wasGrounded = base.Grounded;
         base.Grounded = value;
         if (base.Grounded)
         {
           ResetDoubleJumpBasedParameters();
           TimeOutOfGround = 0;
 
-          if (!temp && !StompingFrozenEnemy)
+          if (!wasGrounded && !StompingFrozenEnemy)
           {
             new Effects.DustEffect("Dust", PositionX, NormalGravity ? PositionY - 12 : PositionY + 12,
-              this.Animator.transform.position.z - 0.01f, FacesRight, NormalGravity, VelocityX == 0 ? true : false);
+              this.Animator.transform.position.z - 0.01f, FacesRight, NormalGravity, VelocityX == 0);
           }
         }
       }
