@@ -85,7 +85,7 @@ namespace Assets.Scripts
             Animator = fairyGObject.GetComponent<tk2dSpriteAnimator>();
 
             // Above the lower world line the fairy spawns centred on its sprite bounds; below it,
-            // it is shifted down 2 units, presumably for the inverted area.
+            // it is shifted down 2 units.
             if (startY > MainGameScript2.POS_LOWER_WORLD + 16)
             {
                 startX += Animator.Sprite.GetBounds().size.x / 2;
@@ -373,11 +373,11 @@ namespace Assets.Scripts
             }
             else if (_reviveState == 3 && player.PlayerState != Player.PlayerStates.Waking && _goAwayAfterReviving)
             {
-                float reGo = 200;
+                float goAwayOffsetY = 200;
                 if (!player.NormalGravity) {
-                    reGo = -reGo;
+                    goAwayOffsetY = -goAwayOffsetY;
                 }
-                MoveTowards(player.PositionX + 500, player.PositionY + reGo, false, 200, Align.center);
+                MoveTowards(player.PositionX + 500, player.PositionY + goAwayOffsetY, false, 200, Align.center);
                 // The fairy is removed once it is more than 300 units horizontally from the
                 // player.
                 if (System.Math.Abs(player.PositionX - PositionX) > 100 * 3)
@@ -415,16 +415,16 @@ namespace Assets.Scripts
             else if (_state == StateFairy.ChargingHeal || _state == StateFairy.Teleport)
             {
                 FacesRight = player.FacesRight;
-                float aux = 0;
+                float targetY = 0;
                 if (player.NormalGravity) {
-                    aux = _goToY - 10;
+                    targetY = _goToY - 10;
                 } else {
-                    aux = _goToY + 10;
+                    targetY = _goToY + 10;
                 }
                 // When flying alone the heal and teleport target sits 10 units off the set point
                 // toward the player's floor side, the opposite direction from the with-player
                 // case.
-                MoveTowardsAndStop(_goToX, aux, false, 50, Align.center);
+                MoveTowardsAndStop(_goToX, targetY, false, 50, Align.center);
             }
             else if (_state == StateFairy.Healing)
             {
@@ -463,10 +463,10 @@ namespace Assets.Scripts
             {
                 if (FacesRight)
                 {
-                    VelocityX = 3 * 90 * 1.5f;
+                    VelocityX = VELOCITY_DASH_START * 1.5f;
                 }
                 else {
-                    VelocityX = -3 * 90 * 1.5f;
+                    VelocityX = -VELOCITY_DASH_START * 1.5f;
                 }
 
                 if (_animationFinished)
@@ -481,10 +481,10 @@ namespace Assets.Scripts
             {
                 if (FacesRight)
                 {
-                    VelocityX = 3 * 90 * 0.5f;
+                    VelocityX = VELOCITY_DASH_START * 0.5f;
                 }
                 else {
-                    VelocityX = -3 * 90 * 0.5f;
+                    VelocityX = -VELOCITY_DASH_START * 0.5f;
                 }
 
                 if (_animationFinished)
@@ -542,13 +542,13 @@ namespace Assets.Scripts
             else if (_state == StateFairy.ChargingHeal || _state == StateFairy.Teleport)
             {
                 FacesRight = player.FacesRight;
-                float aux = 0;
+                float targetY = 0;
                 if (player.NormalGravity) {
-                    aux = player.PositionY + 20;
+                    targetY = player.PositionY + 20;
                 } else {
-                    aux = player.PositionY - 10;
+                    targetY = player.PositionY - 10;
                 }
-                MoveTowardsAndStop(player.PositionX, aux, false, 50, Align.center);
+                MoveTowardsAndStop(player.PositionX, targetY, false, 50, Align.center);
             }
             else if (_state == StateFairy.Healing)
             {
@@ -582,10 +582,10 @@ namespace Assets.Scripts
             {
                 if (FacesRight)
                 {
-                    VelocityX = 3*90*1.5f;
+                    VelocityX = VELOCITY_DASH_START * 1.5f;
                 }
                 else {
-                    VelocityX = -3*90*1.5f;
+                    VelocityX = -VELOCITY_DASH_START * 1.5f;
                 }
                 if (_animationFinished)
                 {
@@ -599,10 +599,10 @@ namespace Assets.Scripts
             {
                 if (FacesRight)
                 {
-                    VelocityX = 3*90*0.5f;
+                    VelocityX = VELOCITY_DASH_START * 0.5f;
                 }
                 else {
-                    VelocityX = -3*90*0.5f;
+                    VelocityX = -VELOCITY_DASH_START * 0.5f;
                 }
                 if (_animationFinished)
                 {
@@ -638,22 +638,22 @@ namespace Assets.Scripts
                 {
                     FacesRight = player.FacesRight;
 
-                    float revX = 0;
-                    float revY = 0;
+                    float restX = 0;
+                    float restY = 0;
 
                     if (player.FacesRight) {
-                        revX = player.PositionX - 8;
+                        restX = player.PositionX - 8;
                     } else {
-                        revX = player.PositionX + 8;
+                        restX = player.PositionX + 8;
                     }
 
                     if (player.NormalGravity) {
-                        revY = player.PositionY + 5;
+                        restY = player.PositionY + 5;
                     } else {
-                        revY = player.PositionY - 5;
+                        restY = player.PositionY - 5;
                     }
 
-                    MoveTowardsAndStopFairy(revX, revY, false, 50, Align.center);
+                    MoveTowardsAndStopFairy(restX, restY, false, 50, Align.center);
                 }
             }
 
@@ -855,14 +855,13 @@ namespace Assets.Scripts
         {
             // The hit rectangle is centred on the position and inset by 1 unit on each side, on
             // top of the 5-unit shrink applied to Width and Height in the constructor.
-            var r = new Rect
+            return new Rect
             {
                 x = PositionX - Width / 2 + 1,
                 y = PositionY - Height / 2 + 1,
                 width = Width - 2,
                 height = Height - 2
             };
-            return r;
         }
 
 
@@ -902,16 +901,16 @@ namespace Assets.Scripts
                 _effect.gameObject.SetActive(true);
 
 
-                // A value exactly equal to CHARGE_TIME or 5.0 matches no branch and keeps the
-                // previous animations.
+                // A value exactly equal to CHARGE_TIME or CHARGE_TIME_SUPER matches no branch and
+                // keeps the previous animations.
                 if (_chargeShot < Fairy.CHARGE_TIME) {
                     
                     Animator.Play("Charging");
                     _effect.Play("ChargingEffectAttackPowA");
-                } else if (_chargeShot > Fairy.CHARGE_TIME && _chargeShot < 5.0f) {
+                } else if (_chargeShot > Fairy.CHARGE_TIME && _chargeShot < CHARGE_TIME_SUPER) {
                     Animator.Play("ChargingB");
                     _effect.Play("ChargingEffectAttackC");
-                } else if (_chargeShot > 5.0f) {
+                } else if (_chargeShot > CHARGE_TIME_SUPER) {
                     // The super attack effect after 5 seconds of charge appears only with the
                     // cheat setting; otherwise the level-2 effect is kept.
                     if (SaveLoad.savedSettings.fairyCheatCodeActive) {

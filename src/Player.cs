@@ -934,9 +934,9 @@ namespace Assets.Scripts
 
         // On release, a charge over 1.2 s sends the fairy dash. Over 5 s with the cheat setting,
         // it becomes a super dash instead. The charge is always reset on release.
-        if (fairy.ChargeShot > 1.2f)
+        if (fairy.ChargeShot > Fairy.CHARGE_TIME)
         {
-          if (fairy.ChargeShot > 5f && SaveLoad.savedSettings.fairyCheatCodeActive)// 5 seconds, cheat code
+          if (fairy.ChargeShot > Fairy.CHARGE_TIME_SUPER && SaveLoad.savedSettings.fairyCheatCodeActive)// 5 seconds, cheat code
           {
             SoundAssets.SoundAssets.PlaySound("fairyShot");
             fairy.SuperDashing = true;
