@@ -68,7 +68,7 @@ namespace Assets.Scripts.Bosses
         /// Y position where the first dash began. Later dashes in the same sequence are placed at
         /// this height or 12 or 20 units above it.
         /// </summary>
-        float _firstDash;
+        float _firstDashY;
         /// <summary>
         /// Step of the mega-attack sequence. 0 and 1 run attack B from two positions, and 2 runs
         /// attack A and then resets to 0.
@@ -173,23 +173,23 @@ namespace Assets.Scripts.Bosses
             {
                 SoundAssets.SoundAssets.PlaySound("bossHurt");
                 Invincible = true;
-                int lostLifes = 0;
+                int lifes = 0;
 
                 if(shot.ShotType == Shot.Type.FairyDash)
                 {
-                    lostLifes = LifeCounter.LostLife();
+                    lifes = LifeCounter.LostLife();
                     if (LifeCounter.CurrentLifes > 0)
                     {
-                        lostLifes = LifeCounter.LostLife();
+                        lifes = LifeCounter.LostLife();
                     }
                 }
                 else
                 {
-                    lostLifes = LifeCounter.LostLife();
+                    lifes = LifeCounter.LostLife();
                 }
                 
                 // A value from LostLife at or below zero means no lives remain.
-                if(lostLifes <= 0)
+                if(lifes <= 0)
                 {
                     Die();
                 }
@@ -351,7 +351,7 @@ namespace Assets.Scripts.Bosses
         /// </summary>
         public override int FlowBoss(float delta, Player player, float xLeftBossWall, float xRightBossWall, float yMid)
         {
-            int shotCounter = 0;
+            int shotCode = 0;
 
             // Intro holds until NoControl clears, then hands over to Transition to choose the
             // first move.
@@ -503,8 +503,7 @@ namespace Assets.Scripts.Bosses
                 if (NormalGravity == false)
                 {
                     VelocityY = _yVelocity / 2.0f;
-                    float posY = -100.0f;
-                    if (PositionY > player.PositionY + posY)
+                    if (PositionY > player.PositionY - 100.0f)
                     {
                         FlowState = FlowStates.Transition;
                         VelocityY = 0;
@@ -513,8 +512,7 @@ namespace Assets.Scripts.Bosses
                 else if (NormalGravity == true)
                 {
                     VelocityY = -_yVelocity / 2.0f;
-                    float posY = 100.0f;
-                    if (PositionY < player.PositionY + posY)
+                    if (PositionY < player.PositionY + 100.0f)
                     {
                         FlowState = FlowStates.Transition;
                         VelocityY = 0;
@@ -630,25 +628,23 @@ namespace Assets.Scripts.Bosses
                     if (NormalGravity == false)
                     {
                         VelocityY = _yVelocity * 1.5f;
-                        float posY = -20.0f;
-                        if (PositionY > player.PositionY + posY)
+                        if (PositionY > player.PositionY - 20.0f)
                         {
                             State = States.AttackDashPreparing;
                             StateTime = 0;
                             // The height of the first dash is recorded so later dashes stay near
                             // it.
-                            _firstDash = PositionY;
+                            _firstDashY = PositionY;
                         }
                     }
                     else if (NormalGravity == true)
                     {
                         VelocityY = -_yVelocity * 1.5f;
-                        float posY = 20.0f;
-                        if (PositionY < player.PositionY + posY)
+                        if (PositionY < player.PositionY + 20.0f)
                         {
                             State = States.AttackDashPreparing;
                             StateTime = 0;
-                            _firstDash = PositionY;
+                            _firstDashY = PositionY;
                         }
                     }
                 }
@@ -733,15 +729,15 @@ namespace Assets.Scripts.Bosses
                             int newPos = MyRandomMovement(3.0f);
                             if (newPos == 0)
                             {
-                                PositionY = _firstDash - 12.0f;
+                                PositionY = _firstDashY - 12.0f;
                             }
                             else if (newPos == 1)
                             {
-                                PositionY = _firstDash - 20.0f;
+                                PositionY = _firstDashY - 20.0f;
                             }
                             else
                             {
-                                PositionY = _firstDash;
+                                PositionY = _firstDashY;
                             }
 
                             if (PositionX < player.PositionX)
@@ -767,8 +763,7 @@ namespace Assets.Scripts.Bosses
                     if (NormalGravity == false)
                     {
                         VelocityY = -_yVelocity;
-                        float posY = -260.0f;
-                        if (PositionY < player.PositionY + posY)
+                        if (PositionY < player.PositionY - 260.0f)
                         {
                             State = States.AttackDiveDescending;
                             StateTime = 0;
@@ -778,8 +773,7 @@ namespace Assets.Scripts.Bosses
                     if (NormalGravity == true)
                     {
                         VelocityY = _yVelocity;
-                        float posY = 260.0f;
-                        if (PositionY > player.PositionY + posY)
+                        if (PositionY > player.PositionY + 260.0f)
                         {
                             State = States.AttackDiveDescending;
                             StateTime = 0;
@@ -826,7 +820,7 @@ namespace Assets.Scripts.Bosses
                         State = States.AttackDiveSuccessStart;
                         // Code 5 reports the grab to the caller. It is the only code that plays no
                         // sonic-boom sound.
-                        shotCounter = 5;
+                        shotCode = 5;
                         StateTime = 0;
                         VelocityX = 0;
                         _alreadySound = false;
@@ -908,7 +902,7 @@ namespace Assets.Scripts.Bosses
                 {
                     if (!_alreadyShot)
                     {
-                        shotCounter = 1;
+                        shotCode = 1;
                         _alreadyShot = true;
                     }
                 }
@@ -942,7 +936,7 @@ namespace Assets.Scripts.Bosses
                 {
                     if (!_alreadyShot)
                     {
-                        shotCounter = 2;
+                        shotCode = 2;
                         _alreadyShot = true;
                     }
                 }
@@ -977,7 +971,7 @@ namespace Assets.Scripts.Bosses
                 {
                     if (!_alreadyShot)
                     {
-                        shotCounter = 3;
+                        shotCode = 3;
                         _alreadyShot = true;
                     }
                 }
@@ -1012,7 +1006,7 @@ namespace Assets.Scripts.Bosses
                 {
                     if (!_alreadyShot)
                     {
-                        shotCounter = 4;
+                        shotCode = 4;
                         _alreadyShot = true;
                     }
                 }
@@ -1050,7 +1044,7 @@ namespace Assets.Scripts.Bosses
                     {
                         if (!_alreadyShot)
                         {
-                            shotCounter = 1;
+                            shotCode = 1;
                             _alreadyShot = true;
                         }
                     }
@@ -1081,7 +1075,7 @@ namespace Assets.Scripts.Bosses
                     {
                         if (!_alreadyShot)
                         {
-                            shotCounter = 2;
+                            shotCode = 2;
                             _alreadyShot = true;
                         }
                     }
@@ -1112,7 +1106,7 @@ namespace Assets.Scripts.Bosses
                     {
                         if (!_alreadyShot)
                         {
-                            shotCounter = 3;
+                            shotCode = 3;
                             _alreadyShot = true;
                         }
                     }
@@ -1144,7 +1138,7 @@ namespace Assets.Scripts.Bosses
                     {
                         if (!_alreadyShot)
                         {
-                            shotCounter = 4;
+                            shotCode = 4;
                             _alreadyShot = true;
                         }
                     }
@@ -1310,7 +1304,7 @@ namespace Assets.Scripts.Bosses
                         State = States.MegaAttackBLoop;
                         StateTime = 0;
                         // Code 6 is reported once, when the B start clip finishes.
-                        shotCounter = 6;
+                        shotCode = 6;
                     }
                 }
                 else if (State == States.MegaAttackBLoop)
@@ -1365,7 +1359,7 @@ namespace Assets.Scripts.Bosses
                         State = States.MegaAttackALoop;
                         StateTime = 0;
                         // Code 7 is reported once, when the A start clip finishes.
-                        shotCounter = 7;
+                        shotCode = 7;
                     }
                 }
                 else if (State == States.MegaAttackALoop)
@@ -1424,31 +1418,31 @@ namespace Assets.Scripts.Bosses
                 {
                     int random = MyRandomMovement(22.0f);
 
-                    float posY1 = -150.0f;
-                    float posY2 = -80.0f;
+                    float farOffsetY = -150.0f;
+                    float nearOffsetY = -80.0f;
 
                     // Too far from the player vertically forces WalkingDown (16). Closer than 80
                     // units forces WalkingUp (15). Inverted gravity flips both signs.
                     if(NormalGravity == false)
                     {
-                        if (PositionY < player.PositionY + posY1)
+                        if (PositionY < player.PositionY + farOffsetY)
                         {
                             random = 16;
                         }
-                        else if (PositionY > player.PositionY + posY2)
+                        else if (PositionY > player.PositionY + nearOffsetY)
                         {
                             random = 15;
                         }
                     }
                     else
                     {
-                        posY1 = 150.0f;
-                        posY2 = 80.0f;
-                        if (PositionY > player.PositionY + posY1)
+                        farOffsetY = 150.0f;
+                        nearOffsetY = 80.0f;
+                        if (PositionY > player.PositionY + farOffsetY)
                         {
                             random = 16;
                         }
-                        else if (PositionY < player.PositionY + posY2)
+                        else if (PositionY < player.PositionY + nearOffsetY)
                         {
                             random = 15;
                         }
@@ -1556,14 +1550,14 @@ namespace Assets.Scripts.Bosses
             // earlier ticks only.
             FlowTime += delta;
 
-            if(shotCounter > 0)
+            if(shotCode > 0)
             {
-                if (shotCounter != 5)
+                if (shotCode != 5)
                 {
                     SoundAssets.SoundAssets.PlaySound("sonicBoom");
                 }
             }
-            return shotCounter;
+            return shotCode;
         }
 
         /// <summary>
@@ -1898,8 +1892,7 @@ namespace Assets.Scripts.Bosses
         /// </summary>
         private void PlayWingsSynchronized(string clip)
         {
-            var actual = Animator.GetClipByName(clip);
-            _wings.Play(actual, Animator.ClipTimeSeconds, tk2dSpriteAnimator.DefaultFps);
+            _wings.Play(Animator.GetClipByName(clip), Animator.ClipTimeSeconds, tk2dSpriteAnimator.DefaultFps);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Assets.Scripts.Bosses
 
         private bool _alreadySound = false;
 
-        private tk2dSpriteAnimator _animator2;
+        private tk2dSpriteAnimator _eyeAnimator;
         private tk2dSpriteAnimator[] _vertebrae;
 
         private bool _animationFinished = false;
@@ -68,10 +68,10 @@ namespace Assets.Scripts.Bosses
             Animator.Play("Awakening");
 
             //Animador para la parte del ojo
-            _animator2 = Object.Instantiate(Animator, new Vector3(Animator.transform.position.x,
+            _eyeAnimator = Object.Instantiate(Animator, new Vector3(Animator.transform.position.x,
                 Animator.transform.position.y, Animator.transform.position.z-0.1f), Animator.transform.rotation) as tk2dSpriteAnimator;
-            _animator2.gameObject.SetActive(true);
-            _animator2.Play("AwakeningEye");
+            _eyeAnimator.gameObject.SetActive(true);
+            _eyeAnimator.Play("AwakeningEye");
 
             //Animador para las vertebras
             _vertebrae = new tk2dSpriteAnimator[6];
@@ -133,10 +133,10 @@ namespace Assets.Scripts.Bosses
             Animator.Play("Awakening");
 
             //Animador para la parte del ojo
-            _animator2 = Object.Instantiate(Animator, new Vector3(Animator.transform.position.x,
+            _eyeAnimator = Object.Instantiate(Animator, new Vector3(Animator.transform.position.x,
                 Animator.transform.position.y, Animator.transform.position.z - 0.1f), Animator.transform.rotation) as tk2dSpriteAnimator;
-            _animator2.gameObject.SetActive(true);
-            _animator2.Play("AwakeningEye");
+            _eyeAnimator.gameObject.SetActive(true);
+            _eyeAnimator.Play("AwakeningEye");
 
             //Animador para las vertebras
             _vertebrae = new tk2dSpriteAnimator[6];
@@ -252,8 +252,8 @@ namespace Assets.Scripts.Bosses
 
                         State = States.Walking;
 
-                        _animator2.Stop();
-                        _animator2.gameObject.SetActive(false);
+                        _eyeAnimator.Stop();
+                        _eyeAnimator.gameObject.SetActive(false);
                     }
                 }
                 else if (State.Equals(States.Walking))
@@ -305,9 +305,7 @@ namespace Assets.Scripts.Bosses
                                 // branch below, so the state stays Walking and only StateTime is
                                 // reset; this head then waits another 2 seconds before choosing
                                 // again.
-                                bool probably = player.CRPWithMe(this, 230, 100, false);
-
-                                if (probably)
+                                if (player.CRPWithMe(this, 230, 100, false))
                                 {
                                     random = -1;
                                 }
@@ -347,9 +345,7 @@ namespace Assets.Scripts.Bosses
 
                             if (_imAnEnemy)
                             {
-                                bool probably = player.CRPWithMe(this, 230, 100, false);
-
-                                if (probably)
+                                if (player.CRPWithMe(this, 230, 100, false))
                                 {
                                     random = -1;
                                 }
@@ -631,8 +627,8 @@ namespace Assets.Scripts.Bosses
 
         public override void RenderBoss(float delta, Player player)
         {
-            _animator2.Sprite.FlipX = Animator.Sprite.FlipX;
-            _animator2.Sprite.FlipY = Animator.Sprite.FlipY;
+            _eyeAnimator.Sprite.FlipX = Animator.Sprite.FlipX;
+            _eyeAnimator.Sprite.FlipY = Animator.Sprite.FlipY;
 
             DrawVertebrae();
 
@@ -642,15 +638,15 @@ namespace Assets.Scripts.Bosses
 
                     Animator.Play("Standing");
 
-                    _animator2.transform.position = new Vector3(Animator.transform.position.x,
+                    _eyeAnimator.transform.position = new Vector3(Animator.transform.position.x,
                 Animator.transform.position.y, Animator.transform.position.z - 0.02f);
 
-                    _animator2.gameObject.SetActive(true);
-                    _animator2.Play("AwakeningEye");
+                    _eyeAnimator.gameObject.SetActive(true);
+                    _eyeAnimator.Play("AwakeningEye");
 
                     // The callback is registered again every frame that Standing is rendered.
                     // Later states replace the callbacks on Animator, not this one on the eye.
-                    _animator2.AnimationCompleted = delegate (tk2dSpriteAnimator x, tk2dSpriteAnimationClip y)
+                    _eyeAnimator.AnimationCompleted = delegate (tk2dSpriteAnimator x, tk2dSpriteAnimationClip y)
                     {
                         _animationFinished = true;
                     };
@@ -799,7 +795,7 @@ namespace Assets.Scripts.Bosses
                 DeleteThis(_vertebrae[i].gameObject);
             }
 
-            DeleteThis(_animator2.gameObject);
+            DeleteThis(_eyeAnimator.gameObject);
         }
 
         /// <summary>

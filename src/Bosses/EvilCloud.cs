@@ -11,7 +11,7 @@ namespace Assets.Scripts.Bosses
         private int _countExplosion;
         private tk2dSpriteAnimator _mouth;
         private tk2dSpriteAnimator _mouth2;
-        private tk2dSpriteAnimator _animator2;
+        private tk2dSpriteAnimator _iceHalf;
         private tk2dSpriteAnimator _boxA;
         private tk2dSpriteAnimator _boxB;
         private float _origX;
@@ -19,8 +19,8 @@ namespace Assets.Scripts.Bosses
 
         public EvilCloud(float startX, float startY, int maxLifes) : base()
         {
-            var a = GameObject.Find("EvilCloud");
-            Animator = a.GetComponent<tk2dSpriteAnimator>();
+            var evilCloudOriginal = GameObject.Find("EvilCloud");
+            Animator = evilCloudOriginal.GetComponent<tk2dSpriteAnimator>();
             // Spawn points above the lower world line are shifted by fixed offsets; lower ones are
             // centred on the sprite's width. Either way the adjusted point is kept as the
             // explosion anchor.
@@ -57,12 +57,12 @@ namespace Assets.Scripts.Bosses
             _mouth2.transform.parent = Animator.transform;
             _mouth2.gameObject.SetActive(false);
 
-            _animator2 = UnityEngine.Object.Instantiate(Animator,
+            _iceHalf = UnityEngine.Object.Instantiate(Animator,
                 new Vector3(Animator.transform.position.x, Animator.transform.position.y, Animator.transform.position.z - 0.1f),
                 Animator.transform.rotation)
                 as tk2dSpriteAnimator;
-            _animator2.transform.parent = Animator.transform;
-            _animator2.gameObject.SetActive(false);
+            _iceHalf.transform.parent = Animator.transform;
+            _iceHalf.gameObject.SetActive(false);
 
             _boxA = UnityEngine.Object.Instantiate(Animator,
                 new Vector3(Animator.transform.position.x, Animator.transform.position.y, Animator.transform.position.z - 0.1f),
@@ -104,26 +104,26 @@ namespace Assets.Scripts.Bosses
             {
                 SoundAssets.SoundAssets.PlaySound("bossHurt");
                 Invincible = true;
-                int n = 0;
+                int lifes = 0;
                 // A fairy dash costs two lives, but the second one is taken only if a life is
                 // left, so the counter never goes below zero. Example: 1 life left, fairy dash
                 // takes it and the second LostLife is skipped.
                 if (shot.ShotType == Shot.Type.FairyDash)
                 {
-                    n = LifeCounter.LostLife();
+                    lifes = LifeCounter.LostLife();
                     
                     if (LifeCounter.CurrentLifes > 0)
                     {
-                        n = LifeCounter.LostLife();
+                        lifes = LifeCounter.LostLife();
                     }
                 }
                 else
                 {
-                    n = LifeCounter.LostLife();
+                    lifes = LifeCounter.LostLife();
                 }
                 
-                // n is the count returned by the last LostLife call; zero or less ends the fight.
-                if (n <= 0)
+                // lifes is the count returned by the last LostLife call; zero or less ends the fight.
+                if (lifes <= 0)
                 {
                     Die();
                 }
@@ -136,10 +136,10 @@ namespace Assets.Scripts.Bosses
 
         /// <summary>
         /// Tests the player against two hit boxes taken from the CollisionBoxA and CollisionBoxB
-        /// sprites. rect2 receives box A; the return value is box B. Both are shrunk by 6 on every
+        /// sprites. boxARect receives box A; the return value is box B. Both are shrunk by 6 on every
         /// side, so a 40 by 30 box becomes a 28 by 18 rect.
         /// </summary>
-        public Rect CollisionBoxesOfEvilCloud(Player player, out Rect rect2)
+        public Rect CollisionBoxesOfEvilCloud(Player player, out Rect boxARect)
         {
             // The box sprites are flipped with the cloud before their bounds are read, because the
             // bounds centre depends on FlipX.
@@ -160,7 +160,7 @@ namespace Assets.Scripts.Bosses
             rect.y = PositionY + _boxA.Sprite.GetBounds().center.y - (boxAy / 2) + 6;
             rect.width = boxAx - 12;
             rect.height = boxAy - 12;
-            rect2 = rect;
+            boxARect = rect;
             if (player.GetRectForGettingHit().Overlaps(rect))
             {
                 player.BeingHit(1, false);
@@ -734,7 +734,7 @@ namespace Assets.Scripts.Bosses
             _mouth.Sprite.FlipX = Animator.Sprite.FlipX;
             _mouth.Sprite.FlipY = Animator.Sprite.FlipY;
             _mouth2.Sprite.FlipY = Animator.Sprite.FlipY;
-            _animator2.Sprite.FlipY = Animator.Sprite.FlipY;
+            _iceHalf.Sprite.FlipY = Animator.Sprite.FlipY;
             switch (State)
             {
                 case States.Standing:
@@ -806,37 +806,37 @@ namespace Assets.Scripts.Bosses
                 case States.Die:
                     _mouth.gameObject.SetActive(true);
                     _mouth2.gameObject.SetActive(true);
-                    _animator2.gameObject.SetActive(true);
+                    _iceHalf.gameObject.SetActive(true);
                     // In the death split the fire face is drawn in front and the ice half behind
                     // the fire body, with 0.01 steps in z.
                     _mouth.transform.position = new Vector3(Animator.transform.position.x,
                         Animator.transform.position.y, Animator.transform.position.z - 0.01f);
                     _mouth2.transform.position = new Vector3(Animator.transform.position.x,
                         Animator.transform.position.y, Animator.transform.position.z + 0.01f);
-                    _animator2.transform.position = new Vector3(Animator.transform.position.x,
+                    _iceHalf.transform.position = new Vector3(Animator.transform.position.x,
                         Animator.transform.position.y, Animator.transform.position.z + 0.02f);
                     if (FacesRight)
                     {
                         _mouth.Sprite.FlipX = false;
                         _mouth2.Sprite.FlipX = false;
-                        _animator2.Sprite.FlipX = false;
+                        _iceHalf.Sprite.FlipX = false;
                     }
                     else
                     {
                         _mouth.Sprite.FlipX = true;
                         _mouth2.Sprite.FlipX = true;
-                        _animator2.Sprite.FlipX = true;
+                        _iceHalf.Sprite.FlipX = true;
                     }
                     Animator.Play("DyingFireA");
-                    _animator2.Play("DyingIceA");
+                    _iceHalf.Play("DyingIceA");
                     _mouth.Play("DyingFireFace");
                     _mouth2.Play("DyingIceFace");
                     // The ice half drifts down and left by 6 units per second of FlowTime,
                     // separating from the fire half.
                     _mouth2.transform.position = new Vector3(Animator.transform.position.x - (FlowTime * 6),
                         Animator.transform.position.y - (FlowTime * 6), _mouth2.transform.position.z);
-                    _animator2.transform.position = new Vector3(Animator.transform.position.x - (FlowTime * 6),
-                        Animator.transform.position.y - (FlowTime * 6), _animator2.transform.position.z);
+                    _iceHalf.transform.position = new Vector3(Animator.transform.position.x - (FlowTime * 6),
+                        Animator.transform.position.y - (FlowTime * 6), _iceHalf.transform.position.z);
                     // The position creeps by 0.01 per second of FlowTime from the animator's
                     // transform.
                     PositionX = Animator.transform.position.x + (FlowTime * 0.01f);
@@ -844,7 +844,7 @@ namespace Assets.Scripts.Bosses
                     break;
                 case States.DieSecondPart:
                     Animator.Play("DyingFireB");
-                    _animator2.Play("DyingIceB");
+                    _iceHalf.Play("DyingIceB");
                     // When the second death clip ends the state becomes Nothing, which renders
                     // through the default case.
                     Animator.AnimationCompleted = (sprite, clip) => { State = States.Nothing; };
