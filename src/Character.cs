@@ -49,7 +49,7 @@ namespace Assets.Scripts
     public float AttachPointX { get; set; }
     public bool Dying { get; set; }
     public bool Flicker { get; set; }
-    public int Toggle { get; set; }
+    public int FlickerCountdown { get; set; }
     public float TimeDebug { get; set; }
 
     public float InvincibilityTime
@@ -108,15 +108,15 @@ namespace Assets.Scripts
       // While Flicker is set the sprite is hidden one frame in every six.
       if (Flicker && _animator != null)
       {
-        if (Toggle <= 0)
+        if (FlickerCountdown <= 0)
         {
           _animator.gameObject.SetActive(false);
-          Toggle = 5;
+          FlickerCountdown = 5;
         }
         else
         {
           _animator.gameObject.SetActive(true);
-          Toggle--;
+          FlickerCountdown--;
         }
       }
     }

@@ -259,7 +259,7 @@ namespace Assets.Scripts
 				
 		        shot.ShotType = Shot.Type.FairyDash;
                 shot.UseNotCenteredShot = true;
-                shot.TypeOfDashPublic = Shot.TypeOfDash.Fairy;
+                shot.DashType = Shot.TypeOfDash.Fairy;
                 shot.FairyIndex = FairyDashNumber;
 				shot.InflictedDamagePosition = CalculateInflictedDamagePosition();
 				

@@ -1315,10 +1315,10 @@ namespace Assets.Scripts
 
     private void SelectTypeOfDash()
     {
-      if (AttackState == AttackStates.NormalPotion) _playerShot.TypeOfDashPublic = Shot.TypeOfDash.Normal;
-      else if (AttackState == AttackStates.Lightning) _playerShot.TypeOfDashPublic = Shot.TypeOfDash.Lightning;
-      else if (AttackState == AttackStates.IceFire) _playerShot.TypeOfDashPublic = Shot.TypeOfDash.IceFire;
-      else if (AttackState == AttackStates.Dash) _playerShot.TypeOfDashPublic = Shot.TypeOfDash.SonicBoomPlayer;
+      if (AttackState == AttackStates.NormalPotion) _playerShot.DashType = Shot.TypeOfDash.Normal;
+      else if (AttackState == AttackStates.Lightning) _playerShot.DashType = Shot.TypeOfDash.Lightning;
+      else if (AttackState == AttackStates.IceFire) _playerShot.DashType = Shot.TypeOfDash.IceFire;
+      else if (AttackState == AttackStates.Dash) _playerShot.DashType = Shot.TypeOfDash.SonicBoomPlayer;
     }
 
     private void Moving(float deltaTime, Fairy fairy)

@@ -61,7 +61,7 @@ namespace Assets.Scripts
     }
 
     public Type ShotType { get; set; }
-    public TypeOfDash TypeOfDashPublic { get; set; }
+    public TypeOfDash DashType { get; set; }
     public Vector2 InflictedDamagePosition { get; set; }
     public int FairyIndex { get; set; }
     public bool InflictedDamage { get; set; }

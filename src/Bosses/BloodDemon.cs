@@ -1842,7 +1842,7 @@ namespace Assets.Scripts.Bosses
 
         /// <summary>
         /// Advances the timers. While Flicker is set, the body and wings are hidden for one frame
-        /// and then shown for five, because Toggle counts down from 5.
+        /// and then shown for five, because FlickerCountdown counts down from 5.
         /// </summary>
         public override void BeginUpdate(float deltaTime)
         {
@@ -1852,17 +1852,17 @@ namespace Assets.Scripts.Bosses
 
             if (Flicker)
             {
-                if (Toggle <= 0)
+                if (FlickerCountdown <= 0)
                 {                    
                     Animator.gameObject.SetActive(false);
                     _wings.gameObject.SetActive(false);
-                    Toggle = 5;
+                    FlickerCountdown = 5;
                 }
-                else if (Toggle != 0)
+                else if (FlickerCountdown != 0)
                 {
                     Animator.gameObject.SetActive(true);
                     _wings.gameObject.SetActive(true);
-                    Toggle--;
+                    FlickerCountdown--;
                 }
             }
             else if (Animator != null && Render)

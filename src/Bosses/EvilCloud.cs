@@ -218,7 +218,7 @@ namespace Assets.Scripts.Bosses
                 // reaches the cloud hurts it.
                 if (State == States.Angry &&
                     (shot.ShotType == Shot.Type.LightningPotion || (shot.ShotType == Shot.Type.PlayerDash &&
-                    shot.TypeOfDashPublic == Shot.TypeOfDash.Lightning)))
+                    shot.DashType == Shot.TypeOfDash.Lightning)))
                 {
                     BeingHit(shot);
                     shot.InflictedDamage = true;
@@ -230,7 +230,7 @@ namespace Assets.Scripts.Bosses
                         StateTime = 0;
                     }
                 }
-                else if (State == States.Angry && shot.ShotType != Shot.Type.LightningPotion && shot.TypeOfDashPublic != Shot.TypeOfDash.Lightning)
+                else if (State == States.Angry && shot.ShotType != Shot.Type.LightningPotion && shot.DashType != Shot.TypeOfDash.Lightning)
                 {
                     SoundAssets.SoundAssets.PlaySound("shield");
                     shot.InflictedDamage = false;
