@@ -323,11 +323,10 @@ namespace Assets.Scripts.NPC
             }
             else if (_fairyState == 2) // follows dog
             {
-                float a;
-                a = (float)Math.Sin(2 * Math.PI * _sineTime);
+                float sine = (float)Math.Sin(2 * Math.PI * _sineTime);
                 _sineTime += deltaTime / 2.0f;
                 // This works out to 0.05·sin, so the bob step is at most 0.05 units per frame.
-                var incY = (20 * a - 15 * a) / 100.0f;
+                var incY = (20 * sine - 15 * sine) / 100.0f;
 
                 // For the first 0.5 s after switching, the fairy drifts 0.1 units right per frame,
                 // then it only bobs in place.
@@ -346,10 +345,9 @@ namespace Assets.Scripts.NPC
             }
             else if (_fairyState == 3) // Escaping
             {
-                float a;
-                a = (float) Math.Sin(2*Math.PI*_sineTime);
+                float sine = (float) Math.Sin(2*Math.PI*_sineTime);
                 _sineTime += deltaTime/2.0f;
-                var incY = (20*a - 15*a)/100.0f;
+                var incY = (20*sine - 15*sine)/100.0f;
 
                 // Flies off up and to the right at 1 unit per frame, with the bob tripled.
                 _fairy.transform.position = new Vector3(_fairy.transform.position.x + 1.0f,

@@ -25,7 +25,7 @@ namespace Assets.Scripts.NPC
         private tk2dSpriteAnimator _gokeJoan;
         private tk2dSpriteAnimator _gokeTony;
         private bool _tonyPlays = false, _joanPlays = false, _turnTony = false;
-        private float _enemyTime = 0;
+        private float _playerNearTime = 0;
         private List<Enemy> _enemyList = new List<Enemy>();
 
         public JoanAndTony()
@@ -80,11 +80,11 @@ namespace Assets.Scripts.NPC
                 // range adds up across separate visits.
                 if (this.CRPWithMe(player, 150, 100, true))
                 {
-                    this._enemyTime += deltaTime;
+                    this._playerNearTime += deltaTime;
                     // The obtained flag is set as soon as the player is in range, before the two
                     // seconds are up.
                     MainGameScript2.NPCObtained[3] = true;
-                    if(this._enemyTime > 2)
+                    if(this._playerNearTime > 2)
                     {
                         this._activate = true;
                         this.NPCState = State.GobanFlying;

@@ -18,8 +18,8 @@ namespace Assets.Scripts.NPC
         private const float _parallaxXFactor = 0.2f;
         private const float _parallaxYFactor = 0.2f;
 
-        private tk2dSpriteAnimator _animator2;
-        private tk2dSpriteAnimator _animator3;
+        private tk2dSpriteAnimator _runningAnimator;
+        private tk2dSpriteAnimator _bananaAnimator;
         private tk2dSpriteAnimator _spider;
         private tk2dSpriteAnimator _cat;
         private tk2dSpriteAnimator _catTail;
@@ -28,37 +28,37 @@ namespace Assets.Scripts.NPC
         private bool _swingingFarOver = false;
         private bool _alreadyRunning = false;
         private bool _activateSwingingNear = false;
-        private bool _banana = false;
+        private bool _bananaDropped = false;
         private System.Random random = new System.Random();
 
         private bool _playAgain = true;
 
         public Kylem()
         {
-            GameObject gameObject = GameObject.Find("KylemBackGround");
-            this.Animator = gameObject.GetComponent<tk2dSpriteAnimator>();
+            GameObject backgroundObject = GameObject.Find("KylemBackGround");
+            this.Animator = backgroundObject.GetComponent<tk2dSpriteAnimator>();
 
-            GameObject gameObject2 = GameObject.Find("KylemRunning");
-            this._animator2 = gameObject2.GetComponent<tk2dSpriteAnimator>();
+            GameObject runningObject = GameObject.Find("KylemRunning");
+            this._runningAnimator = runningObject.GetComponent<tk2dSpriteAnimator>();
 
-            GameObject gameObject3 = GameObject.Find("KylemBanana");
-            this._animator3 = gameObject3.GetComponent<tk2dSpriteAnimator>();
+            GameObject bananaObject = GameObject.Find("KylemBanana");
+            this._bananaAnimator = bananaObject.GetComponent<tk2dSpriteAnimator>();
 
-            GameObject gameObject4 = GameObject.Find("Spider");
-            this._spider = gameObject4.GetComponent<tk2dSpriteAnimator>();
+            GameObject spiderObject = GameObject.Find("Spider");
+            this._spider = spiderObject.GetComponent<tk2dSpriteAnimator>();
 
             // The spider is a copy placed 30 left of and 14 below the running figure, one unit
             // further back in z.
-            this._spider = UnityEngine.Object.Instantiate(this._spider, new Vector3(this._animator2.transform.position.x - 30,
-                this._animator2.transform.position.y - 14, this._animator2.transform.position.z + 1),
-                this._animator2.transform.rotation) as tk2dSpriteAnimator;
+            this._spider = UnityEngine.Object.Instantiate(this._spider, new Vector3(this._runningAnimator.transform.position.x - 30,
+                this._runningAnimator.transform.position.y - 14, this._runningAnimator.transform.position.z + 1),
+                this._runningAnimator.transform.rotation) as tk2dSpriteAnimator;
             this._spider.Play("Attack");
 
             this.Animator.gameObject.SetActive(true);
             this.Animator.Play("SwingingFar");
             this.NPCState = State.SwingingFar;
-            this._animator3.transform.position = new Vector3(this._animator3.transform.position.x,
-                this._animator3.transform.position.y, this._animator3.transform.position.z + 1);
+            this._bananaAnimator.transform.position = new Vector3(this._bananaAnimator.transform.position.x,
+                this._bananaAnimator.transform.position.y, this._bananaAnimator.transform.position.z + 1);
             this.PositionX = this.Animator.transform.position.x;
             this.PositionY = this.Animator.transform.position.y;
             this._saveInitialPosX = this.PositionX;
@@ -78,7 +78,7 @@ namespace Assets.Scripts.NPC
                     this.Animator.Stop();
                     this.Animator.transform.position = new Vector3(this.PositionX, this.PositionY, this.Animator.transform.position.z + 1);
                     this.NPCState = State.Running;
-                    this.Animator = this._animator2;
+                    this.Animator = this._runningAnimator;
                     this.Animator.transform.position = new Vector3(this.Animator.transform.position.x, this.Animator.transform.position.y, this.Animator.transform.position.z + 1);
                     this.PositionX = this.Animator.transform.position.x;
                     this.PositionY = this.Animator.transform.position.y;
@@ -176,19 +176,19 @@ namespace Assets.Scripts.NPC
                 if (player.PositionX > this.PositionX + 244 || player.PositionX + 244 < this.PositionX)
                 {
                     this.NPCState = State.ListeningToCat;
-                    this._cat = this.InstantiateAnimator("KylemRunning", this._animator2.transform.position.x,
-                        this._animator2.transform.position.y, this._animator2.transform.position.z);
-                    this._catTail = this.InstantiateAnimator("KylemRunning", this._animator2.transform.position.x,
-                        this._animator2.transform.position.y, this._animator2.transform.position.z);
+                    this._cat = this.InstantiateAnimator("KylemRunning", this._runningAnimator.transform.position.x,
+                        this._runningAnimator.transform.position.y, this._runningAnimator.transform.position.z);
+                    this._catTail = this.InstantiateAnimator("KylemRunning", this._runningAnimator.transform.position.x,
+                        this._runningAnimator.transform.position.y, this._runningAnimator.transform.position.z);
                 }
             }
             else if (this.NPCState == State.ListeningToCat)
             {
                 if (player.PositionX > this.PositionX + 330 || player.PositionX + 330 < this.PositionX)
                 {
-                    this._animator2.transform.position = new Vector3(this._animator2.transform.position.x,
-                        this._animator2.transform.position.y,
-                        this._animator2.transform.position.z + 1);
+                    this._runningAnimator.transform.position = new Vector3(this._runningAnimator.transform.position.x,
+                        this._runningAnimator.transform.position.y,
+                        this._runningAnimator.transform.position.z + 1);
                     if (this._cat != null)
                     {
                         this._cat.transform.position = new Vector3(this._cat.transform.position.x,
@@ -199,7 +199,7 @@ namespace Assets.Scripts.NPC
                             this._catTail.transform.position.z + 1);
                     }
                     this.NPCState = State.SwingingNear;
-                    this.Animator = this._animator3;
+                    this.Animator = this._bananaAnimator;
                     this.StateTime = 0;
                     // Play then Stop resets the clip to its start, so ClipTimeSeconds starts from
                     // zero once the swing begins.
@@ -223,22 +223,22 @@ namespace Assets.Scripts.NPC
             {
                 this._activateSwingingNear = true;
                 this.StateTime = 0;
-                this._animator3.transform.position = new Vector3(this._animator3.transform.position.x,
-                    this._animator3.transform.position.y, this._animator3.transform.position.z - 1);
+                this._bananaAnimator.transform.position = new Vector3(this._bananaAnimator.transform.position.x,
+                    this._bananaAnimator.transform.position.y, this._bananaAnimator.transform.position.z - 1);
             }
             if (this._activateSwingingNear)
             {
                 this.StateTime += deltaTime;
                 // A cosine over a 1.5 s cycle. Vertical speed is -300 at clip time 0, +300 at 0.75
                 // s and -300 again at 1.5 s, while the figure moves right at 300.
-                float aux = (float)Math.Cos(Math.PI * 2 * (this.Animator.ClipTimeSeconds / 1.5f));
-                this.VelocityY = -aux * 300;
+                float swingCosine = (float)Math.Cos(Math.PI * 2 * (this.Animator.ClipTimeSeconds / 1.5f));
+                this.VelocityY = -swingCosine * 300;
                 this.VelocityX = 300;
                 // Returns 1 once, after 0.5 s of clip time, to drop the banana. It is then deleted
                 // at 1.5 s.
-                if (this.Animator.ClipTimeSeconds > 0.5 && !this._banana)
+                if (this.Animator.ClipTimeSeconds > 0.5 && !this._bananaDropped)
                 {
-                    this._banana = true;
+                    this._bananaDropped = true;
                     return 1;
                 }
                 else if(this.Animator.ClipTimeSeconds >= 1.5f)

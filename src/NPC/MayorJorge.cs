@@ -59,9 +59,8 @@ namespace Assets.Scripts.NPC
                   MainGameScript2.NPCObtained[1] = true;
                 }
                 break;
-              // Unreachable in practice: Urging sets _state to 1 and switches to Running, and
-              // Running with _state 1 returns here, so this waits 10 seconds before running off
-              // for good with _state 2.
+              // Reached when the 8-second run (Running with _state 1) ends: this waits 10 seconds
+              // before running off for good with _state 2.
               case 1:
                 VelocityX = 0f;
                 if (StateTime > 10f)

@@ -120,8 +120,7 @@ namespace Assets.Scripts.NPC
       PositionY = Animator.transform.position.y;
 
       ApplyGravityByType(deltaTime);
-      var colisions = new bool[4];
-      colisions = DetectCollisionByType(deltaTime);
+      DetectCollisionByType(deltaTime);
 
       // Velocity is in units per second; e.g. -105 at a deltaTime of 0.02 moves 2.1 units left.
       PositionX += VelocityX * deltaTime;

@@ -33,10 +33,6 @@ namespace Assets.Scripts.NPC
         private bool _followingYou;
         private bool _goingRight = true;
 
-        /// <summary>
-        /// One generator per instance, passed nowhere else; created at construction so repeated
-        /// calls do not reseed.
-        /// </summary>
         private System.Random random = new System.Random();
 
         public Socksie()
@@ -253,7 +249,7 @@ namespace Assets.Scripts.NPC
                 }
                 else
                 {
-                    VelocityX = -30.0f;
+                    VelocityX = -WALKING_SPEED;
                     NPCState = State.Walking;
                 }
             }

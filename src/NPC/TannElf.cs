@@ -158,7 +158,7 @@ namespace Assets.Scripts.NPC
             _potionMasterHealingEffect.gameObject.SetActive(false);
             _healingEffect.gameObject.SetActive(false);
             _healingEffect.transform.position = new Vector3(Animator.transform.position.x,
-                Animator.transform.position.y + 0f, Animator.transform.position.z - 0.01f);
+                Animator.transform.position.y, Animator.transform.position.z - 0.01f);
             _healingEffect.Sprite.FlipX = Animator.Sprite.FlipX;
             switch (NPCState)
             {
