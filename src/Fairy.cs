@@ -907,10 +907,10 @@ namespace Assets.Scripts
                     
                     Animator.Play("Charging");
                     _effect.Play("ChargingEffectAttackPowA");
-                } else if (_chargeShot > Fairy.CHARGE_TIME && _chargeShot < CHARGE_TIME_SUPER) {
+                } else if (_chargeShot > Fairy.CHARGE_TIME && _chargeShot < Fairy.CHARGE_TIME_SUPER) {
                     Animator.Play("ChargingB");
                     _effect.Play("ChargingEffectAttackC");
-                } else if (_chargeShot > CHARGE_TIME_SUPER) {
+                } else if (_chargeShot > Fairy.CHARGE_TIME_SUPER) {
                     // The super attack effect after 5 seconds of charge appears only with the
                     // cheat setting; otherwise the level-2 effect is kept.
                     if (SaveLoad.savedSettings.fairyCheatCodeActive) {

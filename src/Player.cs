@@ -373,7 +373,8 @@ namespace Assets.Scripts
       this.PositionY = this.Animator.transform.position.y;
 
       // The first nine updates after creation only sync position and then return, so the rest of
-      // the logic starts on the tenth frame. After 10000 updates the counter drops back to 10 so it never overflows and the warm-up never repeats.
+      // the logic starts on the tenth frame. After 10000 updates the counter drops back to 10 so it
+      // never overflows and the warm-up never repeats.
       this._numberOfUpdates++;
       if (this._numberOfUpdates > 10000)
         this._numberOfUpdates = 10;

@@ -122,7 +122,8 @@ namespace Assets.Scripts.Bosses
                     lifes = LifeCounter.LostLife();
                 }
                 
-                // lifes is the count returned by the last LostLife call; zero or less ends the fight.
+                // lifes is the count returned by the last LostLife call; zero or less ends the
+                // fight.
                 if (lifes <= 0)
                 {
                     Die();
@@ -136,8 +137,8 @@ namespace Assets.Scripts.Bosses
 
         /// <summary>
         /// Tests the player against two hit boxes taken from the CollisionBoxA and CollisionBoxB
-        /// sprites. boxARect receives box A; the return value is box B. Both are shrunk by 6 on every
-        /// side, so a 40 by 30 box becomes a 28 by 18 rect.
+        /// sprites. boxARect receives box A; the return value is box B. Both are shrunk by 6 on
+        /// every side, so a 40 by 30 box becomes a 28 by 18 rect.
         /// </summary>
         public Rect CollisionBoxesOfEvilCloud(Player player, out Rect boxARect)
         {
